@@ -1,0 +1,60 @@
+using LodeRunner.Helpers;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using System.Collections.Generic;
+using Utilities.Devices;
+using Utilities.Sprites;
+namespace LodeRunner.Managers
+{
+    public class EnemyManager
+    {
+        private static EnemyManager _instance = new EnemyManager();
+        private List<BaseEnemy> _enemies = new List<BaseEnemy>();
+        public static EnemyManager Instance { get { return _instance; } }
+        public void Update(GameTime gameTime)
+        {
+            foreach (var item in _enemies)
+                item.Update(gameTime);
+        }
+
+        /// <summary>
+        /// Assigning Position to itself runs the setter again, presumably to refresh anything that
+        /// depends on it.
+        /// </summary>
+        public void UpdatePositions()
+        {
+            foreach (var item in _enemies)
+                item.Position = item.Position;
+        }
+
+        public void Draw(SpriteBatch batch)
+        {
+            foreach (BaseEnemy enemy in _enemies)
+            {
+                enemy.Draw(batch);
+            }
+        }
+
+        /// <summary>
+        /// oldStyle picks the chaser kind. The list is never pruned; only Reset empties it.
+        /// </summary>
+        internal void Add(Vector2 v, bool oldStyle)
+        {
+            if (oldStyle)
+            {
+                var enemy = new OldStyleEnemy(v);
+                _enemies.Add(enemy);
+            }
+            else
+            {
+                var enemy = new NewStyleEnemy(v);
+                _enemies.Add(enemy);
+            }
+        }
+
+        internal void Reset()
+        {
+            _enemies.Clear();
+        }
+    }
+}
