@@ -2,7 +2,6 @@ using LodeRunner.Helpers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
-using Utilities.Devices;
 using Utilities.Sprites;
 namespace LodeRunner.Managers
 {

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using System;
 using System.Collections.Generic;
 using Utilities;
-using Utilities.Devices;
 using Utilities.Managers;
 namespace LodeRunner.Managers
 {

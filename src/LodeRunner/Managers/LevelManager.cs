@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Linq;
 using System.Xml.Serialization;
-using Utilities.Devices;
 using Utilities.Managers;
 namespace LodeRunner.Managers
 {

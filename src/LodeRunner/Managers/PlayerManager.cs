@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Utilities.Hardware;
 using Utilities.Managers;
 using Utilities.Sprites;
 using LodeRunner.Helpers;

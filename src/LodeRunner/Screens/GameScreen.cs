@@ -110,7 +110,7 @@ namespace LodeRunner.Screens
                 }
 
             }
-            else if (_currentState == GameScreenEnum.gameOver)
+            else if (_currentState == GameScreenEnum.won)
             {
                 ScoreManager.Instance.Update(gameTime);
             }
@@ -135,7 +135,7 @@ namespace LodeRunner.Screens
 
         public override void Draw(SpriteBatch spriteBatch)
         {
-            if (_currentState == GameScreenEnum.gameOver)
+            if (_currentState == GameScreenEnum.won)
             {
                 ScoreManager.Instance.Draw(spriteBatch);
             }

@@ -2,7 +2,6 @@ using System.IO;
 using System.Xml.Serialization;
 using System.IO.IsolatedStorage;
 using LodeRunner.Managers;
-using Utilities.ScreenManagers;
 using Microsoft.Xna.Framework;
 using Utilities.Sprites;
 using Microsoft.Xna.Framework.Graphics;

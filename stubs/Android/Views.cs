@@ -1,0 +1,138 @@
+// Stand-in for Android.Views, Android.Widget, Android.Webkit and Android.Telephony: a view tree
+// that FindViewById searches, with no screen; what a device would show is printed.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Android.Content;
+
+namespace Android.Views
+{
+    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+
+    [Flags]
+    public enum GravityFlags { CenterHorizontal = 1, Bottom = 80 }
+
+    public class View
+    {
+        public View(Context context) { }
+
+        public int Id { get; set; }
+        public ViewStates Visibility { get; set; }
+
+        public event EventHandler Touch;
+
+        /// <summary>Delivers a touch to the view, as the touchscreen would.</summary>
+        public void DispatchTouchEvent()
+        {
+            Touch?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal virtual View Find(int id)
+        {
+            return Id == id ? this : null;
+        }
+
+        public override string ToString()
+        {
+            return string.Format("{0}#{1}({2})", GetType().Name, Id, Visibility);
+        }
+    }
+
+    public class ViewGroup : View
+    {
+        readonly List<View> _children = new List<View>();
+
+        public ViewGroup(Context context) : base(context) { }
+
+        public void AddView(View child)
+        {
+            _children.Add(child);
+        }
+
+        internal override View Find(int id)
+        {
+            if (Id == id)
+                return this;
+            foreach (var child in _children)
+            {
+                var found = child?.Find(id);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        public override string ToString()
+        {
+            return base.ToString() + "[" + string.Join(", ", _children) + "]";
+        }
+    }
+
+    namespace InputMethods
+    {
+        class Namespace { }
+    }
+}
+
+namespace Android.Widget
+{
+    using Android.Views;
+
+    public enum Orientation { Horizontal, Vertical }
+
+    public class FrameLayout : ViewGroup
+    {
+        public FrameLayout(Context context) : base(context) { }
+    }
+
+    public class LinearLayout : ViewGroup
+    {
+        public LinearLayout(Context context) : base(context) { }
+        public Orientation Orientation { get; set; }
+        public void SetGravity(GravityFlags gravity) { }
+    }
+
+    public class TextView : View
+    {
+        public TextView(Context context) : base(context) { }
+        public string Text { get; set; }
+    }
+
+    public class EditText : TextView
+    {
+        public EditText(Context context) : base(context) { }
+    }
+}
+
+namespace Android.Webkit
+{
+    public class WebView : Android.Views.View
+    {
+        string _url;
+
+        public WebView(Context context) : base(context) { }
+
+        public void LoadUrl(string url)
+        {
+            _url = url;
+            Console.WriteLine("[android] WebView loads {0}", url);
+        }
+
+        public void Reload()
+        {
+            Console.WriteLine("[android] WebView reloads {0}", _url);
+        }
+    }
+}
+
+namespace Android.Telephony
+{
+    public class TelephonyManager
+    {
+        /// <summary>This machine's id.</summary>
+        public string DeviceId
+        {
+            get { return File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName; }
+        }
+    }
+}
