@@ -269,6 +269,8 @@ namespace FreezeRunner.Tests
                 App.Play(1);
                 EnemyManager.Instance.Reset();
                 LevelManager.Instance.PassedLevels[0] = 0;
+                App.Set(ScoreManager.Instance, "_state", 1);
+                App.Set(ScoreManager.Instance, "_tempScale", 10f);
                 PlayerManager.Instance.Position = new Vector2(25 * 60, -40);
                 App.Frames(1);
                 Assert.Equal(GameScreenEnum.won, GameScreen.Instance.CurrentState);
