@@ -92,7 +92,7 @@ namespace FreezeRunner.Tests
                 Assert.True(PlayerManager.Instance.Position.X > start.X + 100);
                 Assert.Equal(start.Y, PlayerManager.Instance.Position.Y);
                 Assert.Equal(Constants.DrawPositions.xOffset, MapManager.Instance.Position.X);
-                Assert.True(Constants.DrawPositions.xOffset < 280);
+                Assert.True(Constants.DrawPositions.xOffset < 40);
             });
         }
 
@@ -123,16 +123,16 @@ namespace FreezeRunner.Tests
             {
                 App.Play(1);
                 EnemyManager.Instance.Reset();
-                PlayerManager.Instance.StartPosition = new Vector2(12 * 60, 14 * 60);
+                PlayerManager.Instance.StartPosition = new Vector2(15 * 60, 14 * 60);
                 App.Tap(1210, 490);
                 Assert.Equal(5, App.Field<int>(GameManager.Instance, "_bombs"));
-                Assert.True(Tile(14, 12).HasBomb);
+                Assert.True(Tile(14, 15).HasBomb);
                 PlayerManager.Instance.StartPosition = new Vector2(2 * 60, 14 * 60);
-                EnemyManager.Instance.Add(new Vector2(16 * 60, 14 * 60), false);
+                EnemyManager.Instance.Add(new Vector2(19 * 60, 14 * 60), false);
                 var enemy = App.Field<List<BaseEnemy>>(EnemyManager.Instance, "_enemies")[0];
                 for (int i = 0; i < 60 && !App.Field<bool>(enemy, "_frozen"); i++)
                     App.Frames(1);
-                Assert.False(Tile(14, 12).HasBomb);
+                Assert.False(Tile(14, 15).HasBomb);
                 var frozenAt = enemy.Position;
                 App.Frames(85);
                 Assert.True(App.Field<bool>(enemy, "_frozen"));
@@ -178,19 +178,19 @@ namespace FreezeRunner.Tests
                 App.Play(1);
                 EnemyManager.Instance.Reset();
                 var effects = App.Field<List<BaseTimeEffect>>(GameManager.Instance, "_effects");
-                PlayerManager.Instance.StartPosition = new Vector2(12 * 60, 14 * 60);
+                PlayerManager.Instance.StartPosition = new Vector2(9 * 60, 14 * 60);
                 App.Frames(1);
-                Assert.False(Tile(14, 12).HasChest);
+                Assert.False(Tile(14, 9).HasChest);
                 Assert.Equal(100, App.Field<int>(GameManager.Instance, "_levelScore"));
                 Assert.Contains(effects, e => e is FishCollectEffect);
-                PlayerManager.Instance.StartPosition = new Vector2(14 * 60, 9 * 60);
+                PlayerManager.Instance.StartPosition = new Vector2(18 * 60, 9 * 60);
                 App.Frames(1);
-                Assert.False(Tile(0, 25).Layers[0].ShouldDraw);
-                PlayerManager.Instance.StartPosition = new Vector2(12 * 60, 4 * 60);
+                Assert.False(Tile(0, 27).Layers[0].ShouldDraw);
+                PlayerManager.Instance.StartPosition = new Vector2(26 * 60, 4 * 60);
                 App.Frames(1);
                 Assert.Equal(300, App.Field<int>(GameManager.Instance, "_levelScore"));
-                Assert.True(Tile(0, 25).Layers[0].ShouldDraw);
-                Assert.Equal(TileTypes.stairs, Tile(4, 25).TileType);
+                Assert.True(Tile(0, 27).Layers[0].ShouldDraw);
+                Assert.Equal(TileTypes.stairs, Tile(4, 27).TileType);
             });
         }
 

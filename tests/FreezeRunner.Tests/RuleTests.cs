@@ -79,13 +79,13 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(12, 14);
+                PlayAlone(9, 14);
                 Array.Clear(LevelManager.Instance.PassedLevels);
                 App.Frames(1);
                 GameManager.Instance.HeroDied();
                 Assert.Equal(GameScreenEnum.dead, GameScreen.Instance.CurrentState);
                 LevelManager.Instance.LoadLevel();
-                Assert.False(Tile(14, 12).HasChest);
+                Assert.False(Tile(14, 9).HasChest);
                 Assert.Equal(2, App.Field<int>(GameManager.Instance, "_chestNum"));
                 GameManager.Instance.HeroDied();
                 GameManager.Instance.HeroDied();
@@ -93,7 +93,7 @@ namespace FreezeRunner.Tests
                 Assert.Equal(3, App.Field<int>(GameManager.Instance, "_lives"));
                 Assert.Equal(100, LevelManager.Instance.PassedLevels[0]);
                 LevelManager.Instance.LoadLevel();
-                Assert.True(Tile(14, 12).HasChest);
+                Assert.True(Tile(14, 9).HasChest);
                 Assert.Equal(3, App.Field<int>(GameManager.Instance, "_chestNum"));
             });
         }
@@ -126,7 +126,7 @@ namespace FreezeRunner.Tests
                 PlayAlone(2, 14);
                 App.Set(GameManager.Instance, "_chestNum", 0);
                 GameManager.Instance.StartLevel();
-                Assert.Equal(TileTypes.stairs, Tile(0, 25).TileType);
+                Assert.Equal(TileTypes.stairs, Tile(0, 27).TileType);
             });
         }
 
@@ -151,7 +151,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(5, 14);
+                PlayAlone(12, 14);
                 Hold(185, 450, 60);
                 Assert.Equal(9 * 60, PlayerManager.Instance.Position.Y);
                 PlayerManager.Instance.StartPosition = new Vector2(3 * 60, 14 * 60);
@@ -165,12 +165,12 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(8, 11);
+                PlayAlone(15, 11);
                 App.Frames(30);
                 Assert.Equal(12 * 60, PlayerManager.Instance.Position.Y);
                 Hold(185, 680, 2);
                 App.Frames(30);
-                Assert.Equal(new Vector2(8 * 60, 14 * 60), PlayerManager.Instance.Position);
+                Assert.Equal(new Vector2(15 * 60, 14 * 60), PlayerManager.Instance.Position);
             });
         }
 
@@ -179,10 +179,10 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(15, 9);
-                Tile(10, 15).Full = false;
+                PlayAlone(20, 9);
+                Tile(10, 20).Full = false;
                 App.Frames(60);
-                Assert.Equal(new Vector2(15 * 60, 14 * 60), PlayerManager.Instance.Position);
+                Assert.Equal(new Vector2(20 * 60, 14 * 60), PlayerManager.Instance.Position);
                 Assert.Equal(GameScreenEnum.playing, GameScreen.Instance.CurrentState);
             });
         }
@@ -192,12 +192,12 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(12, 9);
-                Assert.Equal(Directions.left, PathOf(AddEnemy(10, 14, true)));
-                Assert.Equal(Directions.up, PathOf(AddEnemy(5, 14, true)));
-                Assert.Equal(Directions.right, PathOf(AddEnemy(9, 9, true)));
+                PlayAlone(18, 9);
+                Assert.Equal(Directions.right, PathOf(AddEnemy(10, 14, true)));
+                Assert.Equal(Directions.up, PathOf(AddEnemy(12, 14, true)));
+                Assert.Equal(Directions.right, PathOf(AddEnemy(15, 9, true)));
                 PlayerManager.Instance.StartPosition = new Vector2(2 * 60, 14 * 60);
-                Assert.Equal(Directions.left, PathOf(AddEnemy(7, 9, true)));
+                Assert.Equal(Directions.left, PathOf(AddEnemy(15, 9, true)));
             });
         }
 
@@ -210,11 +210,11 @@ namespace FreezeRunner.Tests
                 var enemy = AddEnemy(10, 14, false);
                 Assert.Equal(Directions.left, PathOf(enemy));
                 Assert.Same(Tile(14, 2), ((NewStyleEnemy)enemy).NextIntersection);
-                PlayerManager.Instance.StartPosition = new Vector2(12 * 60, 9 * 60);
+                PlayerManager.Instance.StartPosition = new Vector2(18 * 60, 9 * 60);
                 enemy = AddEnemy(10, 14, false);
-                Assert.Equal(Directions.left, PathOf(enemy));
-                Assert.Same(Tile(14, 5), ((NewStyleEnemy)enemy).NextIntersection);
-                Assert.Equal(Directions.up, PathOf(AddEnemy(5, 14, false)));
+                Assert.Equal(Directions.right, PathOf(enemy));
+                Assert.Same(Tile(14, 12), ((NewStyleEnemy)enemy).NextIntersection);
+                Assert.Equal(Directions.up, PathOf(AddEnemy(12, 14, false)));
             });
         }
 
@@ -320,16 +320,16 @@ namespace FreezeRunner.Tests
                 Assert.Equal(new Rectangle(0, 0, 60, 60), Tile(10, 0).Layers[0].SourceRect);
                 Assert.True(!Tile(15, 0).Destroyable && Tile(15, 0).Full && !Tile(15, 0).Walkable);
                 Assert.Equal(new Rectangle(60, 0, 60, 60), Tile(15, 0).Layers[0].SourceRect);
-                Assert.Equal(TileTypes.stairs, Tile(12, 5).TileType);
-                Assert.Equal(TileTypes.hanger, Tile(12, 6).TileType);
-                Assert.Equal(TileTypes.empty, Tile(0, 25).TileType);
-                Assert.False(Tile(0, 25).Layers[0].ShouldDraw);
-                Assert.True(Tile(14, 12).HasChest);
-                Assert.Equal(new Rectangle(120, 840, 60, 60), MapManager.Instance.StartTile);
+                Assert.Equal(TileTypes.stairs, Tile(12, 12).TileType);
+                Assert.Equal(TileTypes.hanger, Tile(12, 13).TileType);
+                Assert.Equal(TileTypes.empty, Tile(0, 27).TileType);
+                Assert.False(Tile(0, 27).Layers[0].ShouldDraw);
+                Assert.True(Tile(14, 9).HasChest);
+                Assert.Equal(new Rectangle(360, 840, 60, 60), MapManager.Instance.StartTile);
                 var enemies = App.Field<List<BaseEnemy>>(EnemyManager.Instance, "_enemies");
                 Assert.Equal(2, enemies.Count);
-                Assert.IsType<OldStyleEnemy>(enemies[0]);
-                Assert.IsType<NewStyleEnemy>(enemies[1]);
+                Assert.IsType<NewStyleEnemy>(enemies[0]);
+                Assert.IsType<OldStyleEnemy>(enemies[1]);
 
                 var args = new object[] { "7", 0, null, 3, 3, false };
                 App.Call(MapManager.Instance, "FillTile", args);
