@@ -39,8 +39,8 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
-    public enum ScreenOrientation { Unspecified, Landscape, Portrait }
+    public enum LaunchMode { SingleInstance = 3 }
+    public enum ScreenOrientation { Landscape = 0 }
     [Flags]
     public enum ConfigChanges { Keyboard = 0x10, KeyboardHidden = 0x20, Orientation = 0x80, ScreenSize = 0x400 }
 }

@@ -7,7 +7,7 @@ using Android.Content;
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Invisible = 4 }
 
     [Flags]
     public enum GravityFlags { CenterHorizontal = 1, Bottom = 80 }

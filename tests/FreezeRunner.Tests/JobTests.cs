@@ -84,7 +84,9 @@ namespace FreezeRunner.Tests
             {
                 App.Play(1);
                 EnemyManager.Instance.Reset();
+                PlayerManager.Instance.StartPosition = new Vector2(2 * 60, 14 * 60);
                 var start = PlayerManager.Instance.Position;
+                var offset = Constants.DrawPositions.xOffset;
                 App.Touch(TouchLocationState.Pressed, 300, 565);
                 App.Frames(20, draw: true);
                 App.Touch(TouchLocationState.Released, 300, 565);
@@ -92,7 +94,7 @@ namespace FreezeRunner.Tests
                 Assert.True(PlayerManager.Instance.Position.X > start.X + 100);
                 Assert.Equal(start.Y, PlayerManager.Instance.Position.Y);
                 Assert.Equal(Constants.DrawPositions.xOffset, MapManager.Instance.Position.X);
-                Assert.True(Constants.DrawPositions.xOffset < 40);
+                Assert.True(Constants.DrawPositions.xOffset < offset - 100);
             });
         }
 
@@ -178,9 +180,9 @@ namespace FreezeRunner.Tests
                 App.Play(1);
                 EnemyManager.Instance.Reset();
                 var effects = App.Field<List<BaseTimeEffect>>(GameManager.Instance, "_effects");
-                PlayerManager.Instance.StartPosition = new Vector2(9 * 60, 14 * 60);
+                PlayerManager.Instance.StartPosition = new Vector2(11 * 60, 14 * 60);
                 App.Frames(1);
-                Assert.False(Tile(14, 9).HasChest);
+                Assert.False(Tile(14, 11).HasChest);
                 Assert.Equal(100, App.Field<int>(GameManager.Instance, "_levelScore"));
                 Assert.Contains(effects, e => e is FishCollectEffect);
                 PlayerManager.Instance.StartPosition = new Vector2(18 * 60, 9 * 60);

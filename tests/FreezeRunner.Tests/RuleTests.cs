@@ -79,13 +79,13 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(9, 14);
+                PlayAlone(11, 14);
                 Array.Clear(LevelManager.Instance.PassedLevels);
                 App.Frames(1);
                 GameManager.Instance.HeroDied();
                 Assert.Equal(GameScreenEnum.dead, GameScreen.Instance.CurrentState);
                 LevelManager.Instance.LoadLevel();
-                Assert.False(Tile(14, 9).HasChest);
+                Assert.False(Tile(14, 11).HasChest);
                 Assert.Equal(2, App.Field<int>(GameManager.Instance, "_chestNum"));
                 GameManager.Instance.HeroDied();
                 GameManager.Instance.HeroDied();
@@ -93,7 +93,7 @@ namespace FreezeRunner.Tests
                 Assert.Equal(3, App.Field<int>(GameManager.Instance, "_lives"));
                 Assert.Equal(100, LevelManager.Instance.PassedLevels[0]);
                 LevelManager.Instance.LoadLevel();
-                Assert.True(Tile(14, 9).HasChest);
+                Assert.True(Tile(14, 11).HasChest);
                 Assert.Equal(3, App.Field<int>(GameManager.Instance, "_chestNum"));
             });
         }
@@ -324,8 +324,8 @@ namespace FreezeRunner.Tests
                 Assert.Equal(TileTypes.hanger, Tile(12, 13).TileType);
                 Assert.Equal(TileTypes.empty, Tile(0, 27).TileType);
                 Assert.False(Tile(0, 27).Layers[0].ShouldDraw);
-                Assert.True(Tile(14, 9).HasChest);
-                Assert.Equal(new Rectangle(360, 840, 60, 60), MapManager.Instance.StartTile);
+                Assert.True(Tile(14, 11).HasChest);
+                Assert.Equal(new Rectangle(540, 840, 60, 60), MapManager.Instance.StartTile);
                 var enemies = App.Field<List<BaseEnemy>>(EnemyManager.Instance, "_enemies");
                 Assert.Equal(2, enemies.Count);
                 Assert.IsType<NewStyleEnemy>(enemies[0]);

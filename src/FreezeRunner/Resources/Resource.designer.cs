@@ -2,11 +2,6 @@ namespace FreezeRunner
 {
     public partial class Resource
     {
-        public partial class Drawable
-        {
-            public const int icon = 0x7f020000;
-        }
-
         public partial class Id
         {
             public const int layout1 = 0x7f050001;
@@ -19,11 +14,6 @@ namespace FreezeRunner
         public partial class Layout
         {
             public const int Webview = 0x7f030000;
-        }
-
-        public partial class Style
-        {
-            public const int Theme_Splash = 0x7f040000;
         }
     }
 }
