@@ -148,6 +148,14 @@ namespace FreezeRunner.Tests
             GameScreen.Instance.CurrentState = GameScreenEnum.playing;
         }
 
+        /// <summary>Level 1 with no enemies, the runner placed at the tile (col, row).</summary>
+        public static void PlayAlone(int col, int row)
+        {
+            Play(1);
+            EnemyManager.Instance.Reset();
+            PlayerManager.Instance.StartPosition = new Vector2(col * 60, row * 60);
+        }
+
         public static void Menu()
         {
             Game1.Instance.ImmediateChange(ScreensEnum.MainMenu);

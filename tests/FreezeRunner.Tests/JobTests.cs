@@ -82,9 +82,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                App.Play(1);
-                EnemyManager.Instance.Reset();
-                PlayerManager.Instance.StartPosition = new Vector2(2 * 60, 14 * 60);
+                App.PlayAlone(2, 14);
                 var start = PlayerManager.Instance.Position;
                 var offset = Constants.DrawPositions.xOffset;
                 App.Touch(TouchLocationState.Pressed, 300, 565);
@@ -103,9 +101,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                App.Play(1);
-                EnemyManager.Instance.Reset();
-                PlayerManager.Instance.StartPosition = new Vector2(8 * 60, 9 * 60);
+                App.PlayAlone(8, 9);
                 App.Set(PlayerManager.Instance, "_lastFacingLeft", false);
                 App.Tap(1070, 630);
                 Assert.False(Tile(10, 9).Full);
@@ -123,9 +119,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                App.Play(1);
-                EnemyManager.Instance.Reset();
-                PlayerManager.Instance.StartPosition = new Vector2(15 * 60, 14 * 60);
+                App.PlayAlone(15, 14);
                 App.Tap(1210, 490);
                 Assert.Equal(5, App.Field<int>(GameManager.Instance, "_bombs"));
                 Assert.True(Tile(14, 15).HasBomb);
@@ -151,9 +145,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                App.Play(1);
-                EnemyManager.Instance.Reset();
-                PlayerManager.Instance.StartPosition = new Vector2(20 * 60, 14 * 60);
+                App.PlayAlone(20, 14);
                 App.Set(PlayerManager.Instance, "_lastFacingLeft", false);
                 App.Tap(1210, 630);
                 App.Frames(50);
@@ -201,9 +193,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                App.Play(1);
-                EnemyManager.Instance.Reset();
-                PlayerManager.Instance.StartPosition = new Vector2(2 * 60, 14 * 60);
+                App.PlayAlone(2, 14);
                 EnemyManager.Instance.Add(new Vector2(14 * 60, 14 * 60), true);
                 EnemyManager.Instance.Add(new Vector2(20 * 60, 14 * 60), false);
                 var enemies = App.Field<List<BaseEnemy>>(EnemyManager.Instance, "_enemies");

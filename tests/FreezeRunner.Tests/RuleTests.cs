@@ -47,13 +47,6 @@ namespace FreezeRunner.Tests
             App.Frames(1);
         }
 
-        static void PlayAlone(int col, int row)
-        {
-            App.Play(1);
-            EnemyManager.Instance.Reset();
-            PlayerManager.Instance.StartPosition = new Vector2(col * 60, row * 60);
-        }
-
         [Fact]
         public void LevelManagerKeepsTheBestScoreCountsOtherLevelsAndSelectsOnlyPassedOnes()
         {
@@ -79,7 +72,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(11, 14);
+                App.PlayAlone(11, 14);
                 Array.Clear(LevelManager.Instance.PassedLevels);
                 App.Frames(1);
                 GameManager.Instance.HeroDied();
@@ -103,7 +96,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(2, 14);
+                App.PlayAlone(2, 14);
                 GameManager.Instance.BombTile(Tile(14, 10));
                 GameManager.Instance.BombTile(Tile(14, 10));
                 Assert.Equal(5, App.Field<int>(GameManager.Instance, "_bombs"));
@@ -123,7 +116,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(2, 14);
+                App.PlayAlone(2, 14);
                 App.Set(GameManager.Instance, "_chestNum", 0);
                 GameManager.Instance.StartLevel();
                 Assert.Equal(TileTypes.stairs, Tile(0, 27).TileType);
@@ -135,7 +128,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(6, 14);
+                App.PlayAlone(6, 14);
                 Tile(14, 9).Walkable = false;
                 Tile(14, 9).Full = true;
                 Hold(300, 565, 30);
@@ -151,7 +144,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(12, 14);
+                App.PlayAlone(12, 14);
                 Hold(185, 450, 60);
                 Assert.Equal(9 * 60, PlayerManager.Instance.Position.Y);
                 PlayerManager.Instance.StartPosition = new Vector2(3 * 60, 14 * 60);
@@ -165,7 +158,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(15, 11);
+                App.PlayAlone(15, 11);
                 App.Frames(30);
                 Assert.Equal(12 * 60, PlayerManager.Instance.Position.Y);
                 Hold(185, 680, 2);
@@ -179,7 +172,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(20, 9);
+                App.PlayAlone(20, 9);
                 Tile(10, 20).Full = false;
                 App.Frames(60);
                 Assert.Equal(new Vector2(20 * 60, 14 * 60), PlayerManager.Instance.Position);
@@ -192,7 +185,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(18, 9);
+                App.PlayAlone(18, 9);
                 Assert.Equal(Directions.right, PathOf(AddEnemy(10, 14, true)));
                 Assert.Equal(Directions.up, PathOf(AddEnemy(12, 14, true)));
                 Assert.Equal(Directions.right, PathOf(AddEnemy(15, 9, true)));
@@ -206,7 +199,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(2, 14);
+                App.PlayAlone(2, 14);
                 var enemy = AddEnemy(10, 14, false);
                 Assert.Equal(Directions.left, PathOf(enemy));
                 Assert.Same(Tile(14, 2), ((NewStyleEnemy)enemy).NextIntersection);
@@ -223,7 +216,7 @@ namespace FreezeRunner.Tests
         {
             App.Run(() =>
             {
-                PlayAlone(2, 14);
+                App.PlayAlone(2, 14);
                 var effects = App.Field<List<BaseTimeEffect>>(GameManager.Instance, "_effects");
                 GameManager.Instance.BreakTile(Tile(10, 9));
                 PlayerManager.Instance.Position = new Vector2(9 * 60, 10 * 60);
@@ -232,7 +225,7 @@ namespace FreezeRunner.Tests
                 Assert.True(Tile(10, 9).Full);
                 Assert.Equal(GameScreenEnum.dead, GameScreen.Instance.CurrentState);
 
-                PlayAlone(2, 14);
+                App.PlayAlone(2, 14);
                 GameManager.Instance.BreakTile(Tile(10, 9));
                 AddEnemy(9, 9, true).InJump = true;
                 EnemyManager.Instance.Update(App.Frame);
