@@ -128,7 +128,7 @@ namespace LodeRunner
 
             GraphicsDevice.Clear(Color.White);
 
-            spriteBatch.Begin(SpriteSortMode.FrontToBack, null, null, null, null, null, scaleMatrix);
+            spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, scaleMatrix);
             _currentScreen.Draw(spriteBatch);
             spriteBatch.End();
 

@@ -287,13 +287,31 @@ namespace FreezeRunner.Tests
             App.Run(() =>
             {
                 App.Menu();
-                LevelManager.Instance.PassedLevels[0] = 500;
-                LevelManager.Instance.PassedLevels[4] = 0;
-                LevelManager.Instance.CurrentLevelNo = 3;
+                for (int i = 0; i < 9; i++)
+                    LevelManager.Instance.PassedLevels[i] = 500 + i;
+                LevelManager.Instance.CurrentLevelNo = 10;
                 App.Tap(629, 653);
                 App.Frames(20, draw: true);
                 var levels = Assert.IsType<LevelScreen>(Current);
-                App.Tap(94 + 4 * 160 + 70, 196);
+                var device = Game1.Instance.GraphicsDevice;
+                var pixels = new Color[1920 * 1080];
+                using (var target = new RenderTarget2D(device, 1920, 1080))
+                {
+                    device.SetRenderTarget(target);
+                    App.Frames(1, draw: true);
+                    device.SetRenderTarget(null);
+                    target.GetData(pixels);
+                }
+                for (int i = 0; i < 9; i++)
+                    for (int digit = 0; digit < 3; digit++)
+                    {
+                        string text = (500 + i).ToString();
+                        int x = 94 + i % 7 * 160 + 30 + (int)Constants.levelsFont.MeasureString(text.Substring(0, digit)).X;
+                        int y = 116 + i / 7 * 180 + 28;
+                        var glyph = new Rectangle((int)(x * App.Scale), (int)(y * App.Scale), (int)(Constants.levelsFont.MeasureString(text.Substring(digit, 1)).X * App.Scale), (int)(Constants.levelsFont.LineSpacing * App.Scale));
+                        Assert.Contains(Enumerable.Range(glyph.Top, glyph.Height).SelectMany(row => Enumerable.Range(glyph.Left, glyph.Width).Select(col => pixels[row * 1920 + col])), color => color == Color.White);
+                    }
+                App.Tap(94 + 4 * 160 + 70, 196 + 180);
                 Assert.Same(levels, Current);
                 InputManager.Instance._gestures = new List<GestureSample> { new GestureSample(GestureType.VerticalDrag, TimeSpan.Zero, new Vector2(600, 600), Vector2.Zero, new Vector2(0, -90), Vector2.Zero) };
                 levels.Update(App.Frame);
