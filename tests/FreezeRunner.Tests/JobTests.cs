@@ -10,6 +10,7 @@ using LodeRunner.Managers;
 using LodeRunner.Screens;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 using Utilities.Effects;
@@ -421,6 +422,15 @@ namespace FreezeRunner.Tests
             });
         }
 
+        /// <summary>The device's Back key: Escape held in the game window for 0.2 s.</summary>
+        static void Back()
+        {
+            var keys = App.Field<List<Keys>>(typeof(Keyboard), "_keys");
+            keys.Add(Keys.Escape);
+            App.Frames(6);
+            keys.Remove(Keys.Escape);
+        }
+
         [Fact]
         public void PauseAndBackLeaveForTheMenuAndBackOnTheMenuSavesAndExits()
         {
@@ -431,7 +441,7 @@ namespace FreezeRunner.Tests
                 App.Frames(20);
                 Assert.IsType<MainMenuScreen>(Current);
                 App.Play(1);
-                Game1.Instance.BackButtonPressed = true;
+                Back();
                 App.Frames(20);
                 Assert.IsType<MainMenuScreen>(Current);
                 foreach (var (x, y) in new[] { (630, 60), (629, 653) })
@@ -439,7 +449,7 @@ namespace FreezeRunner.Tests
                     App.Tap(x, y);
                     App.Frames(20);
                     Assert.IsNotType<MainMenuScreen>(Current);
-                    Game1.Instance.BackButtonPressed = true;
+                    Back();
                     App.Frames(20);
                     Assert.IsType<MainMenuScreen>(Current);
                 }
@@ -447,8 +457,7 @@ namespace FreezeRunner.Tests
                 {
                     if (store.FileExists("LevelsInfo.xml"))
                         store.DeleteFile("LevelsInfo.xml");
-                    Game1.Instance.BackButtonPressed = true;
-                    App.Frames(1);
+                    Back();
                     Assert.True(store.FileExists("LevelsInfo.xml"));
                 }
             });
