@@ -51,7 +51,9 @@ namespace Android.App
 
         /// <summary>
         /// As on a device: this activity pauses and stops, the new one is created and shown. With no
-        /// screen for its widgets it is printed, then finished, and this one restarts and resumes.
+        /// screen for its widgets it is printed, and the user's actions on its views are read from
+        /// the console until "back" or the end of input; then it finishes, and this one restarts and
+        /// resumes.
         /// </summary>
         public void StartActivity(Type type)
         {
@@ -61,11 +63,34 @@ namespace Android.App
             other.Create();
             other.OnStart();
             other.OnResume();
-            Console.WriteLine("[android] shows {0}: {1}", type.Name, other._content);
+            Console.WriteLine("[android] shows {0} (touch NAME, type NAME TEXT, back):", type.Name);
+            other._content?.Print(Console.Out, "  ");
+            string line;
+            while ((line = Console.In.ReadLine()) != null && line.Trim() != "back")
+            {
+                other.Use(line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries));
+                other._content?.Print(Console.Out, "  ");
+            }
             other.Finish();
             OnRestart();
             OnStart();
             OnResume();
+        }
+
+        /// <summary>
+        /// A user's action on a view on the screen, named by its Resource.Id field: "touch NAME", or
+        /// "type NAME TEXT" into an EditText.
+        /// </summary>
+        void Use(string[] words)
+        {
+            var field = words.Length > 1 ? ResourceType("Id").GetField(words[1]) : null;
+            var view = field == null ? null : FindViewById<View>((int)field.GetRawConstantValue());
+            if (view != null && view.Shown && words[0] == "touch")
+                view.DispatchTouchEvent();
+            else if (view is Android.Widget.EditText && view.Shown && words[0] == "type")
+                ((Android.Widget.EditText)view).Text = words.Length > 2 ? words[2] : "";
+            else
+                Console.WriteLine("[android] no such view on the screen, or no such action");
         }
 
         public void StartActivity(Intent intent)
@@ -115,8 +140,8 @@ namespace Android.App
             var id = (string)element.Attribute(android + "id");
             if (id != null)
             {
-                var field = ResourceType("Id").GetField(id.Substring(id.IndexOf('/') + 1));
-                view.Id = (int)field.GetRawConstantValue();
+                view.Name = id.Substring(id.IndexOf('/') + 1);
+                view.Id = (int)ResourceType("Id").GetField(view.Name).GetRawConstantValue();
             }
             var visibility = (string)element.Attribute(android + "visibility");
             if (visibility != null)

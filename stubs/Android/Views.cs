@@ -19,6 +19,16 @@ namespace Android.Views
         public int Id { get; set; }
         public ViewStates Visibility { get; set; }
 
+        /// <summary>The name of its id in the app's Resource.Id, from the layout.</summary>
+        internal string Name;
+        internal ViewGroup Parent;
+
+        /// <summary>Whether it is on the screen: it and the views that hold it are visible.</summary>
+        internal bool Shown
+        {
+            get { return Visibility == ViewStates.Visible && (Parent == null || Parent.Shown); }
+        }
+
         public event EventHandler Touch;
 
         /// <summary>Delivers a touch to the view, as the touchscreen would.</summary>
@@ -32,9 +42,15 @@ namespace Android.Views
             return Id == id ? this : null;
         }
 
+        /// <summary>Prints the view, and the views it holds indented below it, a line each.</summary>
+        internal virtual void Print(TextWriter writer, string indent)
+        {
+            writer.WriteLine(indent + this);
+        }
+
         public override string ToString()
         {
-            return string.Format("{0}#{1}({2})", GetType().Name, Id, Visibility);
+            return string.Format("{0} ({1})", Name ?? GetType().Name, Visibility);
         }
     }
 
@@ -47,6 +63,8 @@ namespace Android.Views
         public void AddView(View child)
         {
             _children.Add(child);
+            if (child != null)
+                child.Parent = this;
         }
 
         internal override View Find(int id)
@@ -62,9 +80,11 @@ namespace Android.Views
             return null;
         }
 
-        public override string ToString()
+        internal override void Print(TextWriter writer, string indent)
         {
-            return base.ToString() + "[" + string.Join(", ", _children) + "]";
+            base.Print(writer, indent);
+            foreach (var child in _children)
+                child?.Print(writer, indent + "  ");
         }
     }
 
@@ -96,6 +116,11 @@ namespace Android.Widget
     {
         public TextView(Context context) : base(context) { }
         public string Text { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format("{0} \"{1}\"", base.ToString(), Text);
+        }
     }
 
     public class EditText : TextView

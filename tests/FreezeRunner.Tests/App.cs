@@ -57,6 +57,8 @@ namespace FreezeRunner.Tests
                     }
             }) { IsBackground = true }.Start();
             Environment.SetEnvironmentVariable("ANDROID_DISPLAY_SIZE", "1920x1080");
+            // No user at the console: an activity that the app starts finishes at once.
+            Console.SetIn(TextReader.Null);
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
                 if (store.FileExists("LevelsInfo.xml"))
                     store.DeleteFile("LevelsInfo.xml");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using Android.App;
@@ -368,21 +369,16 @@ namespace FreezeRunner.Tests
                 App.Menu();
                 LevelManager.Instance.UserChanged = false;
                 var id = new Android.Telephony.TelephonyManager().DeviceId;
+                while (App.Requests.TryTake(out _)) { }
+                // The user's touches and typing on ScoreActivity's views, at the console.
+                Console.SetIn(new StringReader("touch txtScores\ntype txtuser Ann\ntouch tap\nback\n"));
                 var log = App.Output(() => App.Tap(640, 575));
                 Assert.Contains("WebView loads https://scores.example/scores?score=" + LevelManager.Instance.TotalScore + "&user=" + id, log);
-                Assert.Equal(ScreensEnum.MainMenu, State);
-
-                var scores = new ScoreActivity();
-                App.Output(() => App.Call(scores, "OnCreate", new object[] { null }));
-                scores.FindViewById<Android.Widget.TextView>(Resource.Id.txtScores).DispatchTouchEvent();
-                Assert.Equal(Android.Views.ViewStates.Visible, scores.FindViewById<Android.Widget.LinearLayout>(Resource.Id.layout1).Visibility);
-                scores.FindViewById<Android.Widget.EditText>(Resource.Id.txtuser).Text = "Ann";
-                while (App.Requests.TryTake(out _)) { }
-                log = App.Output(() => scores.FindViewById<Android.Widget.TextView>(Resource.Id.tap).DispatchTouchEvent());
                 Assert.Equal("Ann", LevelManager.Instance.UserName);
                 Assert.Contains("WebView reloads", log);
                 Assert.True(App.Requests.TryTake(out var request, 10000));
                 Assert.Contains("username=Ann", request);
+                Assert.Equal(ScreensEnum.MainMenu, State);
             });
         }
 
