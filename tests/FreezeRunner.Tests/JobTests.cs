@@ -305,14 +305,16 @@ namespace FreezeRunner.Tests
                     target.GetData(pixels);
                 }
                 for (int i = 0; i < 9; i++)
+                {
+                    string text = (500 + i).ToString();
                     for (int digit = 0; digit < 3; digit++)
                     {
-                        string text = (500 + i).ToString();
                         int x = 94 + i % 7 * 160 + 30 + (int)Constants.levelsFont.MeasureString(text.Substring(0, digit)).X;
                         int y = 116 + i / 7 * 180 + 28;
                         var glyph = new Rectangle((int)(x * App.Scale), (int)(y * App.Scale), (int)(Constants.levelsFont.MeasureString(text.Substring(digit, 1)).X * App.Scale), (int)(Constants.levelsFont.LineSpacing * App.Scale));
                         Assert.Contains(Enumerable.Range(glyph.Top, glyph.Height).SelectMany(row => Enumerable.Range(glyph.Left, glyph.Width).Select(col => pixels[row * 1920 + col])), color => color == Color.White);
                     }
+                }
                 App.Tap(94 + 4 * 160 + 70, 196 + 180);
                 Assert.Same(levels, Current);
                 InputManager.Instance._gestures = new List<GestureSample> { new GestureSample(GestureType.VerticalDrag, TimeSpan.Zero, new Vector2(600, 600), Vector2.Zero, new Vector2(0, -90), Vector2.Zero) };
