@@ -166,7 +166,7 @@ namespace FreezeRunner
             var client = new WebClient();
             // id and user are escaped, and a null becomes an empty string. Level and score are
             // inserted as formatted.
-            var url = new Uri(string.Format("http://scores.example/updatescores?id={0}&level={1}&username={2}&score={3}", Uri.EscapeDataString(id ?? string.Empty), e.Level, Uri.EscapeDataString(user ?? string.Empty), e.Score));
+            var url = new Uri(string.Format("https://scores.example/updatescores?id={0}&level={1}&username={2}&score={3}", Uri.EscapeDataString(id ?? string.Empty), e.Level, Uri.EscapeDataString(user ?? string.Empty), e.Score));
             // The request is fire-and-forget; the response and any error are never read.
             client.DownloadStringAsync(url);
         }

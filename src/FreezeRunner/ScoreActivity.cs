@@ -36,7 +36,7 @@ namespace FreezeRunner
         }
 
         /// <summary>
-        /// Runs on a touch of the "tap" view: it stores the typed name, flags it as changed, asks
+        /// Runs on a click of the "tap" view: it stores the typed name, flags it as changed, asks
         /// the game to push scores, then reloads the page so the new name shows.
         /// </summary>
         void ChangeScores(object sender, EventArgs e)
@@ -78,7 +78,8 @@ namespace FreezeRunner
             };
 
             TextView tap = FindViewById<TextView>(Resource.Id.tap);
-            tap.Touch += ChangeScores ;
+            // Click fires once a tap; Touch would run this for each motion event.
+            tap.Click += ChangeScores ;
 
             WebView webView = FindViewById<WebView>(Resource.Id.webView1);
             // The query carries the total score and the device id; only these two values are sent.

@@ -30,11 +30,21 @@ namespace Android.Views
         }
 
         public event EventHandler Touch;
+        public event EventHandler Click;
 
-        /// <summary>Delivers a touch to the view, as the touchscreen would.</summary>
+        /// <summary>
+        /// Delivers a touch to the view, as the touchscreen would: a press and a release, each a
+        /// motion event for the Touch handlers; a view with none of them takes it as a click.
+        /// </summary>
         public void DispatchTouchEvent()
         {
-            Touch?.Invoke(this, EventArgs.Empty);
+            if (Touch != null)
+            {
+                Touch(this, EventArgs.Empty);
+                Touch(this, EventArgs.Empty);
+            }
+            else
+                Click?.Invoke(this, EventArgs.Empty);
         }
 
         internal virtual View Find(int id)

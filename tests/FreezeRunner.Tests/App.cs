@@ -3,9 +3,12 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using Android.App;
 using LodeRunner;
@@ -33,7 +36,11 @@ namespace FreezeRunner.Tests
         static readonly MethodInfo AddEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
             null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
 
-        /// <summary>The request lines that reached the web proxy, a listener on 127.0.0.1.</summary>
+        /// <summary>
+        /// The request lines that reached the web proxy, a listener on 127.0.0.1. A tunnel to
+        /// HOST:443 is answered over TLS as that host, and its request line is kept after
+        /// "HOST:443 ".
+        /// </summary>
         public static readonly BlockingCollection<string> Requests = new BlockingCollection<string>();
 
         /// <summary>The screen that the app showed when it started.</summary>
@@ -44,16 +51,33 @@ namespace FreezeRunner.Tests
             var proxy = new TcpListener(IPAddress.Loopback, 0);
             proxy.Start();
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+            var certificate = new CertificateRequest("CN=scores.example", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+                .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            // The app's HTTPS requests trust this test's own certificate alone.
+            ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errors) => cert.GetCertHashString() == certificate.GetCertHashString();
             new Thread(() =>
             {
                 while (true)
                     using (var client = proxy.AcceptTcpClient())
-                    using (var reader = new StreamReader(client.GetStream()))
                     {
-                        Requests.Add(reader.ReadLine());
+                        Stream stream = client.GetStream();
+                        var reader = new StreamReader(stream);
+                        string line = reader.ReadLine(), tunnel = "";
                         while (!string.IsNullOrEmpty(reader.ReadLine())) { }
-                        var reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
-                        client.GetStream().Write(reply, 0, reply.Length);
+                        if (line.StartsWith("CONNECT "))
+                        {
+                            stream.Write(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+                            var tls = new SslStream(stream);
+                            tls.AuthenticateAsServer(certificate);
+                            stream = tls;
+                            reader = new StreamReader(tls);
+                            tunnel = line.Split(' ')[1] + " ";
+                            line = reader.ReadLine();
+                            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                        }
+                        Requests.Add(tunnel + line);
+                        stream.Write(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                        stream.Flush();
                     }
             }) { IsBackground = true }.Start();
             Environment.SetEnvironmentVariable("ANDROID_DISPLAY_SIZE", "1920x1080");

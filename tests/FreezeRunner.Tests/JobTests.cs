@@ -398,7 +398,7 @@ namespace FreezeRunner.Tests
                 Game1.Instance.DoUpdateScores();
                 Assert.True(App.Requests.TryTake(out var request, 10000));
                 var id = new Android.Telephony.TelephonyManager().DeviceId;
-                Assert.Equal("GET http://scores.example/updatescores?id=" + id + "&level=4&username=" + Environment.UserName + "&score=700 HTTP/1.1", request);
+                Assert.Equal("scores.example:443 GET /updatescores?id=" + id + "&level=4&username=" + Environment.UserName + "&score=700 HTTP/1.1", request);
             });
         }
 
