@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Reflection;
 using Android.App;
 using FreezeRunner.Helpers;
 using LodeRunner;
@@ -16,6 +17,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 using Utilities.Effects;
 using Utilities.Managers;
+using Utilities.MapHandling;
 using Utilities.Sprites;
 using Xunit;
 
@@ -95,6 +97,12 @@ namespace FreezeRunner.Tests
                 Assert.Equal(start.Y, PlayerManager.Instance.Position.Y);
                 Assert.Equal(Constants.DrawPositions.xOffset, MapManager.Instance.Position.X);
                 Assert.True(Constants.DrawPositions.xOffset < offset - 100);
+
+                // A start point sets both offsets afresh, whatever the map was scrolled to before.
+                PlayerManager.Instance.StartPosition = new Vector2(20 * 60, 4 * 60);
+                Assert.Equal(new Vector2(-300, 0), MapManager.Instance.Position);
+                PlayerManager.Instance.StartPosition = new Vector2(20 * 60, 14 * 60);
+                Assert.Equal(new Vector2(-300, -440), MapManager.Instance.Position);
             });
         }
 
@@ -187,6 +195,7 @@ namespace FreezeRunner.Tests
                 Assert.Equal(300, App.Field<int>(GameManager.Instance, "_levelScore"));
                 Assert.True(Tile(0, 27).Layers[0].ShouldDraw);
                 Assert.Equal(TileTypes.stairs, Tile(4, 27).TileType);
+                Assert.Equal(5, App.Field<List<TileClass>>(MapManager.Instance, "_exitTiles").Count);
             });
         }
 
@@ -225,6 +234,9 @@ namespace FreezeRunner.Tests
                 Assert.Equal(sky[0].R, sky[0].G);
                 Assert.Equal(sky[0].G, sky[0].B);
                 App.Tap(640, 300);
+                App.Tap(640, 300);
+                var finished = (Delegate)typeof(BaseScreen).GetField("TransitionFinished", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameScreen.Instance);
+                Assert.Single(finished.GetInvocationList());
                 App.Frames(20);
                 Assert.Equal(GameScreenEnum.paused, GameScreen.Instance.CurrentState);
                 Assert.Equal(TimeSpan.FromMinutes(5), App.Field<TimeSpan>(GameManager.Instance, "_currentLevelTime"));
@@ -320,6 +332,13 @@ namespace FreezeRunner.Tests
                 InputManager.Instance._gestures = new List<GestureSample> { new GestureSample(GestureType.VerticalDrag, TimeSpan.Zero, new Vector2(600, 600), Vector2.Zero, new Vector2(0, -90), Vector2.Zero) };
                 levels.Update(App.Frame);
                 Assert.Equal(-90, App.Field<int>(levels, "_slideOffset"));
+                // A slow drag, 15 px a frame, adds up.
+                for (int i = 0; i < 2; i++)
+                {
+                    InputManager.Instance._gestures = new List<GestureSample> { new GestureSample(GestureType.VerticalDrag, TimeSpan.Zero, new Vector2(600, 600), Vector2.Zero, new Vector2(0, -15), Vector2.Zero) };
+                    levels.Update(App.Frame);
+                }
+                Assert.Equal(-120, App.Field<int>(levels, "_slideOffset"));
                 App.Set(levels, "_slideOffset", 0);
                 App.Tap(164, 196);
                 Assert.Equal(1, LevelManager.Instance.CurrentLevelNo);
@@ -527,7 +546,7 @@ namespace FreezeRunner.Tests
                 var scale = new ScaleEffect(1, 2, 100) { Sprite = sprite };
                 scale.EffectFinished += (sender, e) => finished++;
                 scale.Start();
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < 6; i++)
                     scale.Update(App.Frame);
                 Assert.Equal(2, sprite.Scale);
                 var slide = new SlideEffect(0, -120, 100) { Sprite = sprite };
@@ -537,6 +556,33 @@ namespace FreezeRunner.Tests
                     slide.Update(App.Frame);
                 Assert.Equal(120, sprite.Source.X);
                 Assert.Equal(2, finished);
+                sprite.Center = new Vector2(300, 200);
+                Assert.Equal(new Vector2(270, 170), sprite.Location);
+                Assert.Equal(new Vector2(300, 200), sprite.Center);
+
+                // A map scrolled 100 px left of a 600 px view draws its grid inside the view.
+                var device = Game1.Instance.GraphicsDevice;
+                var map = new TileMapManager { Grid = new Texture2D(device, 1000, 400) };
+                map.Grid.SetData(Enumerable.Repeat(Color.Magenta, 1000 * 400).ToArray());
+                map.Textures.Add(Constants.MapTexture);
+                map.Load("Level1.tmx");
+                map.Position = new Vector2(-100, 0);
+                map.ViewPort = new Rectangle(0, 0, 600, 300);
+                map.OperationType = TileMapOperaton.ViewPort;
+                var pixels = new Color[800 * 300];
+                using (var target = new RenderTarget2D(device, 800, 300))
+                {
+                    device.SetRenderTarget(target);
+                    device.Clear(Color.Black);
+                    var mapBatch = new SpriteBatch(device);
+                    mapBatch.Begin();
+                    map.Draw(mapBatch);
+                    mapBatch.End();
+                    device.SetRenderTarget(null);
+                    target.GetData(pixels);
+                }
+                Assert.Equal(Color.Magenta, pixels[10 * 800 + 590]);
+                Assert.NotEqual(Color.Magenta, pixels[10 * 800 + 690]);
 
                 var fps = new FPSCounterComponent(Constants.scoreFontSmall);
                 var batch = new SpriteBatch(Game1.Instance.GraphicsDevice);

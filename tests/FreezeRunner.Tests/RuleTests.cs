@@ -6,6 +6,7 @@ using LodeRunner.Helpers;
 using LodeRunner.Managers;
 using LodeRunner.Screens;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Utilities.Managers;
 using Utilities.MapHandling;
@@ -191,6 +192,12 @@ namespace FreezeRunner.Tests
                 Assert.Equal(Directions.right, PathOf(AddEnemy(15, 9, true)));
                 PlayerManager.Instance.StartPosition = new Vector2(2 * 60, 14 * 60);
                 Assert.Equal(Directions.left, PathOf(AddEnemy(15, 9, true)));
+
+                // A shaft that passes the hero's floor is left there, beside that floor.
+                PlayerManager.Instance.StartPosition = new Vector2(2 * 60, 9 * 60);
+                Tile(10, 7).Walkable = true;
+                Tile(10, 7).Full = false;
+                Assert.Equal(Directions.left, PathOf(AddEnemy(8, 4, true)));
             });
         }
 
@@ -208,6 +215,13 @@ namespace FreezeRunner.Tests
                 Assert.Equal(Directions.right, PathOf(enemy));
                 Assert.Same(Tile(14, 12), ((NewStyleEnemy)enemy).NextIntersection);
                 Assert.Equal(Directions.up, PathOf(AddEnemy(12, 14, false)));
+
+                // Hanging on a bar with no ladder on its row, it drops.
+                PlayerManager.Instance.StartPosition = new Vector2(20 * 60, 9 * 60);
+                Tile(12, 12).TileType = TileTypes.empty;
+                enemy = AddEnemy(15, 12, false);
+                App.Set(enemy, "_currentPosition", PlayerPositions.hanging);
+                Assert.Equal(Directions.down, PathOf(enemy));
             });
         }
 
@@ -280,6 +294,15 @@ namespace FreezeRunner.Tests
                 Assert.False(input.IsMouseLeftButtonClicked);
                 input.Update();
                 Assert.False(input.IsMouseLeftButtonClicked);
+
+                var keys = App.Field<List<Keys>>(typeof(Keyboard), "_keys");
+                keys.Add(Keys.Space);
+                input.Update();
+                Assert.True(input.IsKeyPressed(Keys.Space));
+                input.Update();
+                Assert.False(input.IsKeyPressed(Keys.Space));
+                Assert.True(input.IsKeyHeld(Keys.Space));
+                keys.Remove(Keys.Space);
             });
         }
 

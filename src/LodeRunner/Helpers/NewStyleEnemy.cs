@@ -67,8 +67,8 @@ namespace LodeRunner.Helpers
 
             // A hanging enemy drops off the bar when the tile below the trailing edge is open,
             // dropping brings it closer than the intersection, and it would land no lower than the
-            // hero's feet.
-            if (_currentPosition == PlayerPositions.hanging)
+            // hero's feet. With no intersection the vertical fallback's direction stands.
+            if (_currentPosition == PlayerPositions.hanging && _nextIntersection != null)
             {
                 if (_lastFacingLeft)
                     hangtile = MapManager.Instance.GetTileXY(((int)Position.X + Width), ((int)Position.Y + Height + 2));

@@ -204,16 +204,16 @@ namespace LodeRunner.Helpers
                 {
                     TileClass DownLeft = MapManager.Instance.GetTile(next.RowNum + 1, next.ColNum - 1);
                     TileClass Left = MapManager.Instance.GetTile(next.RowNum, next.ColNum - 1);
-                    // The opposite of ScanUp: an open neighbour below or a ladder or rope beside,
-                    // at or under the hero's row, counts as a place to leave the fall.
-                    if ((DownLeft.Walkable == true || DownLeft.TileType == TileTypes.stairs || Left.TileType == TileTypes.hanger) && next.RowNum >= player.RowNum)
+                    // As in ScanUp, a solid or ladder tile below the neighbour or a rope beside
+                    // counts as a place to leave the fall, here at or under the hero's row.
+                    if ((DownLeft.Walkable == false || DownLeft.TileType == TileTypes.stairs || Left.TileType == TileTypes.hanger) && next.RowNum >= player.RowNum)
                         break;
                 }
                 if (next.ColNum < MapManager.Instance.NumCols - 1)
                 {
                     TileClass DownRight = MapManager.Instance.GetTile(next.RowNum + 1, next.ColNum + 1);
                     TileClass RightRight = MapManager.Instance.GetTile(next.RowNum, next.ColNum + 1);
-                    if ((DownRight.Walkable == true || DownRight.TileType == TileTypes.stairs || RightRight.TileType == TileTypes.hanger) && next.RowNum >= player.RowNum)
+                    if ((DownRight.Walkable == false || DownRight.TileType == TileTypes.stairs || RightRight.TileType == TileTypes.hanger) && next.RowNum >= player.RowNum)
                         break;
                 }
 

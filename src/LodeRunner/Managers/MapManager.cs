@@ -72,6 +72,7 @@ namespace LodeRunner.Managers
         public void Init(string mapPath)
         {
             Position = Constants.DrawPositions.MapPosition;
+            _exitTiles.Clear();
             Load(mapPath);
             ViewPort = Constants.DrawPositions.MapViewPort;
             OperationType = TileMapOperaton.ViewPort;

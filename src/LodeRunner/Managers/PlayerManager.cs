@@ -29,26 +29,27 @@ namespace LodeRunner.Managers
                 _sliding = false;
                 _currentPosition = PlayerPositions.stopped;
                 var newPosition = new Vector2(value.X, value.Y);
+                _startPosition = newPosition;
                 // A start point below the vertical limit scrolls the map up by the excess.
-                // Otherwise only xOffset is reset, and yOffset keeps its old value.
+                // Otherwise yOffset is reset.
                 if (newPosition.Y > Constants.DrawPositions.YMaxOFfset)
                 {
                     Constants.DrawPositions.yOffset = -((int)newPosition.Y - Constants.DrawPositions.YMaxOFfset);
                 }
                 else
                 {
-                    Constants.DrawPositions.xOffset = 0;
+                    Constants.DrawPositions.yOffset = 0;
                 }
 
                 if (newPosition.X < Constants.DrawPositions.XMinOffset)
                 {
-                    // The excess on either side is subtracted, so the view is pushed toward the
-                    // player.
-                    Constants.DrawPositions.xOffset -= (int)value.X - Constants.DrawPositions.XMinOffset;
+                    // The excess on either side becomes the offset, so the view is pushed toward
+                    // the player.
+                    Constants.DrawPositions.xOffset = -((int)value.X - Constants.DrawPositions.XMinOffset);
                 }
                 else if (newPosition.X > Constants.DrawPositions.XMaxOffset)
                 {
-                    Constants.DrawPositions.xOffset -= (int)newPosition.X - Constants.DrawPositions.XMaxOffset;
+                    Constants.DrawPositions.xOffset = -((int)newPosition.X - Constants.DrawPositions.XMaxOffset);
                 }
                 else
                 {

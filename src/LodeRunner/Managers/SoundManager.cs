@@ -87,10 +87,12 @@ namespace LodeRunner.Managers
         }
 
         /// <summary>
-        /// Replaces the tracked sound without stopping the previous one.
+        /// Stops the previous movement sound and tracks the climb.
         /// </summary>
         internal void PlayClimb()
         {
+            if (_currentSound != null && _currentSound != climbSound)
+                _currentSound.Stop();
             climbSound.Play();
             _currentSound = climbSound;
         }
@@ -143,6 +145,8 @@ namespace LodeRunner.Managers
 
         internal void Walk()
         {
+            if (_currentSound != null && _currentSound != walkSound)
+                _currentSound.Stop();
             walkSound.Play();
             _currentSound = walkSound;
         }

@@ -36,10 +36,10 @@ namespace LodeRunner.Screens {
 
         public virtual void Activate() {
             if(_screenState == ScreenStates.Inactive) {
-                // Fade in runs from alpha 1 down to 0.3. The screen then turns Active and the veil
+                // Fade in runs from alpha 1 down to 0. The screen then turns Active and the veil
                 // is no longer drawn.
                 _startTransperancy = _currentTransperancy = 1f;
-                _endTransperancy = 0.3f;
+                _endTransperancy = 0f;
 
                 _screenState = ScreenStates.Activating;
             }
@@ -47,7 +47,7 @@ namespace LodeRunner.Screens {
 
         public virtual void Deactivate() {
             if(_screenState == ScreenStates.Active) {
-                _startTransperancy = _currentTransperancy = 0.3f;
+                _startTransperancy = _currentTransperancy = 0f;
                 _endTransperancy = 1f;
 
                 _screenState = ScreenStates.Deactivating;
@@ -62,8 +62,8 @@ namespace LodeRunner.Screens {
                 return;
             }
 
-            // Step per frame is (end - start) * frame ms / ChangeTime. For example, 1 to 0.3 over
-            // 200 ms with a 16 ms frame gives -0.7 * 16 / 200 = -0.056.
+            // Step per frame is (end - start) * frame ms / ChangeTime. For example, 1 to 0 over
+            // 200 ms with a 16 ms frame gives -1 * 16 / 200 = -0.08.
             float trans = (_endTransperancy - _startTransperancy) * ((float)gameTime.ElapsedGameTime.Milliseconds / (float)_changeTime);
 
             _currentTransperancy += trans;

@@ -58,15 +58,14 @@ namespace LodeRunner.Screens {
         }
 
         /// <summary>
-        /// The loaded texture comes from the passed manager. Only the private manager is unloaded
-        /// in UnloadContent.
+        /// The texture is loaded through the private manager, which UnloadContent unloads.
         /// </summary>
         public override void LoadContent(ContentManager cm) {
             if(_cm == null ) {
                 _cm = new ContentManager( cm.ServiceProvider, cm.RootDirectory);
             }
 
-            MenuCredits = cm.Load<Texture2D>( "Textures\\menu.credits");
+            MenuCredits = _cm.Load<Texture2D>( "Textures\\menu.credits");
 
             base.LoadContent(_cm);
         }

@@ -87,10 +87,10 @@ namespace LodeRunner.Screens
             else if (_currentState == GameScreenEnum.dead)
             {
 
-                if (Utilities.Managers.InputManager.Instance.IsMouseLeftButtonClicked)
+                if (Utilities.Managers.InputManager.Instance.IsMouseLeftButtonClicked && ScreenState == ScreenStates.Active)
                 {
-                    // On death, reload the level and fade out. When the fade finishes, the handler
-                    // switches to paused and fades back in.
+                    // On death, reload the level and fade out once. When the fade finishes, the
+                    // handler switches to paused and fades back in.
                     LevelManager.Instance.LoadLevel();
                     TransitionFinished += new EventHandler<ScreenTransitionedEventArgs>(GameScreen_TransitionFinished);
                     Deactivate();

@@ -11,6 +11,8 @@ namespace LodeRunner.Screens {
 
         private int _slideOffset;
 
+        private Vector2 _drag;
+
         public static LevelScreen Instance {
             get { return _instance; }
         }
@@ -58,11 +60,12 @@ namespace LodeRunner.Screens {
                 return;
             }
 
-            Vector2 delta = InputManager.Instance.GetDragVector();
+            _drag += InputManager.Instance.GetDragVector();
             // Drags of 20 px or less add up until they pass the threshold. Then the vertical part
             // is applied and the drag restarts.
-            if(delta.Length() > 20) {
-                _slideOffset += (int)delta.Y;
+            if(_drag.Length() > 20) {
+                _slideOffset += (int)_drag.Y;
+                _drag = Vector2.Zero;
                 InputManager.Instance.ResetDrag();
             }
 

@@ -92,7 +92,7 @@ namespace LodeRunner.Screens {
                 _cm = new ContentManager( cm.ServiceProvider, cm.RootDirectory);
             }
 
-            MainMenuTexture = cm.Load<Texture2D>( "Textures\\menu.main");
+            MainMenuTexture = _cm.Load<Texture2D>( "Textures\\menu.main");
 
             base.LoadContent(_cm);
         }

@@ -85,12 +85,14 @@ namespace Utilities.Effects {
                     // Snap to the end value so overshoot from the last step is removed.
                     Sprite.Scale = _endScale;
 
+                    _enabled = false;
                     FireEffectFinished();
                 }
             } else {
                 if(Sprite.Scale < _endScale) {
                     Sprite.Scale = _endScale;
 
+                    _enabled = false;
                     FireEffectFinished();
                 }
             }

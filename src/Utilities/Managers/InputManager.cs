@@ -60,6 +60,10 @@ namespace Utilities.Managers
             _gestures = new List<GestureSample>();
             _gestures.Add(new GestureSample());
             _oldMouseState = _currentMouseState;
+            // The mouse state is not read: where the mouse drives the touchscreen, a tap would
+            // count twice.
+            _oldKeyState = _currentKeyState;
+            _currentKeyState = Keyboard.GetState();
 
 
             if (IsMouseLeftButtonClicked)
@@ -141,9 +145,9 @@ namespace Utilities.Managers
 
         public Vector2 MousePosition
         {
-            // Raw touch position multiplied by the scale vector; with no touch this is the seed
-            // sample's position times the scale.
-            get { return _gestures.Last().Position * _scaleVector; }
+            // Raw touch position divided by the scale vector, in layout units; with no touch this is
+            // the seed sample's position.
+            get { return _gestures.Last().Position / _scaleVector; }
         }
 
 

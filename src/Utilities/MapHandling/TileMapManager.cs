@@ -187,7 +187,7 @@ namespace Utilities.MapHandling
                 if (Position.X < ViewPort.X)
                 {
                     var gridOffset = _viewPort.X - (int)Position.X;
-                    gridRect = new Rectangle(gridOffset, 0, _viewPort.Width + gridOffset, _viewPort.Height);
+                    gridRect = new Rectangle(gridOffset, 0, _viewPort.Width, _viewPort.Height);
                 }
                 spriteBatch.Draw(_grid, new Rectangle(_viewPort.X, _viewPort.Y, gridRect.Width, gridRect.Height), gridRect, Color.White);
             }
@@ -200,7 +200,9 @@ namespace Utilities.MapHandling
         public void Load(string path)
         {
             path = "Levels/" + path;
-            var xml = System.Xml.Linq.XDocument.Load(TitleContainer.OpenStream(path));
+            System.Xml.Linq.XDocument xml;
+            using (var stream = TitleContainer.OpenStream(path))
+                xml = System.Xml.Linq.XDocument.Load(stream);
             var xLevel = xml.Element("map");
             _colNums = int.Parse(xLevel.Attribute("width").Value);
             _rowNums = int.Parse(xLevel.Attribute("height").Value);

@@ -86,9 +86,8 @@ namespace Utilities.Sprites
         public Vector2 Center
         {
             get { return location + _centerOffset; }
-            // Setting Center replaces the rotation offset instead of moving the sprite, so get and
-            // set are not symmetric.
-            set { _centerOffset = value; }
+            // Setting Center moves the sprite so that its centre lands there.
+            set { location = value - _centerOffset; }
         }
 
 
