@@ -15,6 +15,7 @@ using LodeRunner;
 using LodeRunner.Managers;
 using LodeRunner.Screens;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
@@ -137,6 +138,22 @@ namespace FreezeRunner.Tests
                 if (draw)
                     DrawMethod.Invoke(Game1.Instance, new object[] { Frame });
             }
+        }
+
+        /// <summary>What the action draws into a black render target of this size, row by row.</summary>
+        public static Color[] Render(int width, int height, Action draw)
+        {
+            var device = Game1.Instance.GraphicsDevice;
+            var pixels = new Color[width * height];
+            using (var target = new RenderTarget2D(device, width, height))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                draw();
+                device.SetRenderTarget(null);
+                target.GetData(pixels);
+            }
+            return pixels;
         }
 
         /// <summary>A finger at the layout point (x, y), as the touchscreen reports it.</summary>

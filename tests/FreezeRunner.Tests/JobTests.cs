@@ -307,15 +307,7 @@ namespace FreezeRunner.Tests
                 App.Tap(629, 653);
                 App.Frames(20, draw: true);
                 var levels = Assert.IsType<LevelScreen>(Current);
-                var device = Game1.Instance.GraphicsDevice;
-                var pixels = new Color[1920 * 1080];
-                using (var target = new RenderTarget2D(device, 1920, 1080))
-                {
-                    device.SetRenderTarget(target);
-                    App.Frames(1, draw: true);
-                    device.SetRenderTarget(null);
-                    target.GetData(pixels);
-                }
+                var pixels = App.Render(1920, 1080, () => App.Frames(1, draw: true));
                 for (int i = 0; i < 9; i++)
                 {
                     string text = (500 + i).ToString();
@@ -561,31 +553,24 @@ namespace FreezeRunner.Tests
                 Assert.Equal(new Vector2(300, 200), sprite.Center);
 
                 // A map scrolled 100 px left of a 600 px view draws its grid inside the view.
-                var device = Game1.Instance.GraphicsDevice;
-                var map = new TileMapManager { Grid = new Texture2D(device, 1000, 400) };
+                var batch = new SpriteBatch(Game1.Instance.GraphicsDevice);
+                var map = new TileMapManager { Grid = new Texture2D(Game1.Instance.GraphicsDevice, 1000, 400) };
                 map.Grid.SetData(Enumerable.Repeat(Color.Magenta, 1000 * 400).ToArray());
                 map.Textures.Add(Constants.MapTexture);
                 map.Load("Level1.tmx");
                 map.Position = new Vector2(-100, 0);
                 map.ViewPort = new Rectangle(0, 0, 600, 300);
                 map.OperationType = TileMapOperaton.ViewPort;
-                var pixels = new Color[800 * 300];
-                using (var target = new RenderTarget2D(device, 800, 300))
+                var pixels = App.Render(800, 300, () =>
                 {
-                    device.SetRenderTarget(target);
-                    device.Clear(Color.Black);
-                    var mapBatch = new SpriteBatch(device);
-                    mapBatch.Begin();
-                    map.Draw(mapBatch);
-                    mapBatch.End();
-                    device.SetRenderTarget(null);
-                    target.GetData(pixels);
-                }
+                    batch.Begin();
+                    map.Draw(batch);
+                    batch.End();
+                });
                 Assert.Equal(Color.Magenta, pixels[10 * 800 + 590]);
                 Assert.NotEqual(Color.Magenta, pixels[10 * 800 + 690]);
 
                 var fps = new FPSCounterComponent(Constants.scoreFontSmall);
-                var batch = new SpriteBatch(Game1.Instance.GraphicsDevice);
                 for (int i = 0; i < 31; i++)
                 {
                     fps.Update(App.Frame);
