@@ -33,7 +33,7 @@ namespace FreezeRunner
         private const string TEST_DEVICE_ID = "YOUR_TEST_DEVICE_ID";
 
         private AdView adView;
-        private InterstitialAd interSt;
+        private InterstitialAd interstitial;
         private bool hasAd = false;
 
         protected override void OnCreate (Bundle bundle)
@@ -75,25 +75,25 @@ namespace FreezeRunner
         private void createAds(View window)
         {
             var frame = new FrameLayout(this);
-            var lineaL = new LinearLayout(this);
-            lineaL.Orientation = Orientation.Horizontal;
-            lineaL.SetGravity(GravityFlags.Bottom | GravityFlags.CenterHorizontal);
+            var linearLayout = new LinearLayout(this);
+            linearLayout.Orientation = Orientation.Horizontal;
+            linearLayout.SetGravity(GravityFlags.Bottom | GravityFlags.CenterHorizontal);
             frame.AddView(window);
-            frame.AddView(lineaL);
+            frame.AddView(linearLayout);
             this.SetContentView(frame);
             // Any failure while setting up the interstitial is swallowed. hasAd then stays false,
             // so DisplayInterstatial never calls Show and the game runs without ads.
             try
             {
-                interSt = new InterstitialAd(this);
-                interSt.AdUnitId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
+                interstitial = new InterstitialAd(this);
+                interstitial.AdUnitId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
                 var listener = new adlistener();
                 // hasAd turns true only once an ad has finished loading.
                 listener.AdLoaded += () => { hasAd = true; };
                 listener.AdClosed += AdClose;
-                interSt.AdListener = listener;
+                interstitial.AdListener = listener;
                 var adRequest = new AdRequest.Builder().Build();
-                interSt.LoadAd(adRequest);
+                interstitial.LoadAd(adRequest);
             }
             catch (Exception)
             {
@@ -103,7 +103,7 @@ namespace FreezeRunner
         public void DisplayInterstatial()
         {
             if (hasAd)
-                interSt.Show();
+                interstitial.Show();
             else
             {
                 // With no loaded ad, the game is restored at once. Otherwise Update and Draw would
@@ -118,7 +118,7 @@ namespace FreezeRunner
             hasAd = false;
             Game1.Instance.RestoreFromInterstatial();
             var adRequest = new AdRequest.Builder().Build();
-            interSt.LoadAd(adRequest);
+            interstitial.LoadAd(adRequest);
         }
 
         protected override void OnStop()

@@ -69,7 +69,7 @@ namespace LodeRunner
             /// space.
             /// </summary>
             public static Rectangle MapViewPort = new Rectangle((int)MapPosition.X, (int)MapPosition.Y, 1280, 720);
-            public static Vector2 _timeRect = new Vector2(300, 0);
+            public static Vector2 _timePosition = new Vector2(300, 0);
             public static Rectangle _snowFlakeRect = new Rectangle(1100, 0,40,40);
             public static Vector2 _livesPosition = new Vector2(600,0);
             public static Vector2 _levelsPosition = new Vector2(850,0);

@@ -212,11 +212,11 @@ namespace LodeRunner.Helpers
             int xpos = (int)Position.X + (Width >>1);
             int ypos = newPos + Height;
             TileClass fall = MapManager.Instance.GetTileXY(xpos, ypos);          
-            BaseEnemy checkOtherHero = fall.Character as BaseEnemy;
-            if ((checkOtherHero != null)&& (checkOtherHero != this))
+            BaseEnemy checkOtherEnemy = fall.Character as BaseEnemy;
+            if ((checkOtherEnemy != null)&& (checkOtherEnemy != this))
             {
                 InJump = false;
-                Position = new Vector2(Position.X, checkOtherHero.Position.Y - Height);
+                Position = new Vector2(Position.X, checkOtherEnemy.Position.Y - Height);
                 return true;
             }
             return false;

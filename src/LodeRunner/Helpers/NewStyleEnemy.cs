@@ -75,9 +75,9 @@ namespace LodeRunner.Helpers
                 else
                     hangtile = MapManager.Instance.GetTileXY(((int)Position.X), ((int)Position.Y + Height + 2));
 
-                Vector2 intron = new Vector2(_nextIntersection.ColNum * Constants.DrawPositions.TileWidth, _nextIntersection.RowNum * Constants.DrawPositions.TileHeight);
+                Vector2 intersectionPosition = new Vector2(_nextIntersection.ColNum * Constants.DrawPositions.TileWidth, _nextIntersection.RowNum * Constants.DrawPositions.TileHeight);
 
-                if (hangtile.Walkable == true && ((Position - Target.Position).Length() < (intron - Target.Position).Length()) && CheckFall(hangtile).RowNum * Constants.DrawPositions.TileHeight <= (Target.Position.Y + Height))
+                if (hangtile.Walkable == true && ((Position - Target.Position).Length() < (intersectionPosition - Target.Position).Length()) && CheckFall(hangtile).RowNum * Constants.DrawPositions.TileHeight <= (Target.Position.Y + Height))
                 {
                     _currentDirection = Directions.down;
                 }

@@ -167,8 +167,8 @@ namespace LodeRunner.Helpers
                 if (next.ColNum < MapManager.Instance.NumCols - 1)
                 {
                     TileClass DownRight = MapManager.Instance.GetTile(next.RowNum + 1, next.ColNum + 1);
-                    TileClass RightRight = MapManager.Instance.GetTile(next.RowNum, next.ColNum + 1);
-                    if ((DownRight.Walkable == false || DownRight.TileType == TileTypes.stairs || RightRight.TileType == TileTypes.hanger) && next.RowNum <= player.RowNum)
+                    TileClass Right = MapManager.Instance.GetTile(next.RowNum, next.ColNum + 1);
+                    if ((DownRight.Walkable == false || DownRight.TileType == TileTypes.stairs || Right.TileType == TileTypes.hanger) && next.RowNum <= player.RowNum)
                         break;
                 }
 
@@ -212,8 +212,8 @@ namespace LodeRunner.Helpers
                 if (next.ColNum < MapManager.Instance.NumCols - 1)
                 {
                     TileClass DownRight = MapManager.Instance.GetTile(next.RowNum + 1, next.ColNum + 1);
-                    TileClass RightRight = MapManager.Instance.GetTile(next.RowNum, next.ColNum + 1);
-                    if ((DownRight.Walkable == false || DownRight.TileType == TileTypes.stairs || RightRight.TileType == TileTypes.hanger) && next.RowNum >= player.RowNum)
+                    TileClass Right = MapManager.Instance.GetTile(next.RowNum, next.ColNum + 1);
+                    if ((DownRight.Walkable == false || DownRight.TileType == TileTypes.stairs || Right.TileType == TileTypes.hanger) && next.RowNum >= player.RowNum)
                         break;
                 }
 

@@ -29,7 +29,7 @@ namespace LodeRunner.Helpers
         /// <summary>
         /// A bomb marker stays for 4000 ms of game time, unless something clears HasBomb first.
         /// </summary>
-        private const int _StayBroken = 4000;
+        private const int _StayTime = 4000;
 
         private Vector2 _position;
 
@@ -54,7 +54,7 @@ namespace LodeRunner.Helpers
             // Only the Milliseconds part of the elapsed time is added, so a single frame longer
             // than a second counts only its leftover milliseconds.
             _effectCounter += gameTime.ElapsedGameTime.Milliseconds;
-            if (_effectCounter >= _StayBroken)
+            if (_effectCounter >= _StayTime)
             {
                 Finished = true;
                 _tile.HasBomb = false;

@@ -41,8 +41,8 @@ namespace LodeRunner.Managers
             // this chest.
             _collectedTiles.Add(t);
             Random r = new Random();
-            var mgz = MathHelper.TwoPi * (float)r.NextDouble();
-            Vector2 flyDirection = new Vector2((float)Math.Cos(mgz), -(float)Math.Sin(mgz));
+            var angle = MathHelper.TwoPi * (float)r.NextDouble();
+            Vector2 flyDirection = new Vector2((float)Math.Cos(angle), -(float)Math.Sin(angle));
             var effect = new FishCollectEffect(t, 30, 5f, flyDirection, 1000);
             _effects.Add(effect);
         }
@@ -117,13 +117,13 @@ namespace LodeRunner.Managers
             batch.DrawString(Constants.levelsFont, currentScore.ToString(), Constants.DrawPositions._scorePosition + new Vector2(150, 0), Color.White);
             if (_currentLevelTime.Minutes < 1)
             {
-                batch.DrawString(Constants.scoreFontSmall, "Time:", Constants.DrawPositions._timeRect, Color.Red);
-                batch.DrawString(Constants.levelsFont, _currentLevelTime.Minutes.ToString("D2") + "-" + _currentLevelTime.Seconds.ToString("D2"), new Vector2(Constants.DrawPositions._timeRect.X + 120, 0), Color.Red);
+                batch.DrawString(Constants.scoreFontSmall, "Time:", Constants.DrawPositions._timePosition, Color.Red);
+                batch.DrawString(Constants.levelsFont, _currentLevelTime.Minutes.ToString("D2") + "-" + _currentLevelTime.Seconds.ToString("D2"), new Vector2(Constants.DrawPositions._timePosition.X + 120, 0), Color.Red);
             }
             else
             {
-                batch.DrawString(Constants.scoreFontSmall, "Time:", Constants.DrawPositions._timeRect, new Color(76, 63, 152));
-                batch.DrawString(Constants.levelsFont, _currentLevelTime.Minutes.ToString("D2") + "-" + _currentLevelTime.Seconds.ToString("D2"), new Vector2(Constants.DrawPositions._timeRect.X + 120, 0), new Color(76, 63, 152));
+                batch.DrawString(Constants.scoreFontSmall, "Time:", Constants.DrawPositions._timePosition, new Color(76, 63, 152));
+                batch.DrawString(Constants.levelsFont, _currentLevelTime.Minutes.ToString("D2") + "-" + _currentLevelTime.Seconds.ToString("D2"), new Vector2(Constants.DrawPositions._timePosition.X + 120, 0), new Color(76, 63, 152));
             }
             foreach (var effect in _effects)
                 effect.Draw(batch);

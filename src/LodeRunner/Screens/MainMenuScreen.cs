@@ -41,29 +41,29 @@ namespace LodeRunner.Screens {
                 return;
             }
 
-            InputManager _input = InputManager.Instance;
+            InputManager input = InputManager.Instance;
 
-            if(_input.IsMouseLeftButtonClicked) {
+            if(input.IsMouseLeftButtonClicked) {
                 _redraw = true;
 
                 #region Play Button
                 // The play area ends at y 550, where the leaderboard strip begins. Play is tested
                 // first.
-                if(_input.MouseInBounds(_play)) {
+                if(input.MouseInBounds(_play)) {
                     Game1.Instance.ChangeScreen(ScreensEnum.GameScreen);
                     return;
                 }
                 #endregion
 
                 #region Credits
-                else if(_input.MouseInBounds(_credits)) {
+                else if(input.MouseInBounds(_credits)) {
                     Game1.Instance.ChangeScreen(ScreensEnum.MenuCredits);
                     return;
                 }
                 #endregion
 
                 #region MoreGames
-                else if(_input.MouseInBounds(_moreGames)) {
+                else if(input.MouseInBounds(_moreGames)) {
                     // Opened externally. The flag passed here is false, whereas the credits mail
                     // link passes true.
                     Game1.Instance.FireOpenPage("http://www.windowsphone.com/en-us/search?q=sample+studio", false);
@@ -72,14 +72,14 @@ namespace LodeRunner.Screens {
                 #endregion
 
                 #region LeaderBoard
-                else if(_input.MouseInBounds(_leaderBoards)) {
+                else if(input.MouseInBounds(_leaderBoards)) {
                     Game1.Instance.DoShowScores();
                     return;
                 }
                 #endregion
 
                 #region Levels
-                else if(_input.MouseInBounds(_levels)) {
+                else if(input.MouseInBounds(_levels)) {
                     // No return is needed because this is the last branch.
                     Game1.Instance.ChangeScreen(ScreensEnum.LevelSelect);
                 }

@@ -146,9 +146,9 @@ namespace Utilities.Effects {
             // Example: 0 to -200 over 400 ms with a 20 ms frame gives -10, so Source.X grows by 10
             // until it reaches 200. The cast truncates toward zero, so steps under 1 px do not
             // move the sprite.
-            float scaleElapsed = (_endPosition - _initialPosition) * ((float)time.ElapsedGameTime.Milliseconds / (float)_timeForChange);
+            float positionElapsed = (_endPosition - _initialPosition) * ((float)time.ElapsedGameTime.Milliseconds / (float)_timeForChange);
 
-            Sprite.Source = new Rectangle(Sprite.Source.X - (int)scaleElapsed, Sprite.Source.Y, Sprite.Source.Width, Sprite.Source.Height);
+            Sprite.Source = new Rectangle(Sprite.Source.X - (int)positionElapsed, Sprite.Source.Y, Sprite.Source.Width, Sprite.Source.Height);
 
             if(_slidingLeft) {
                 if(Sprite.Source.X >= -_endPosition) {

@@ -185,11 +185,11 @@ namespace Utilities.Managers
             {
                 GestureSample gesture = _gestures.Last();
                 // Positions are truncated to whole pixels before subtracting.
-                Vector2 _vec = new Vector2(((int)gesture.Position.X - pos.X), (int)_gestures.Last().Position.Y - pos.Y);
+                Vector2 offset = new Vector2(((int)gesture.Position.X - pos.X), (int)_gestures.Last().Position.Y - pos.Y);
 
                 // Dividing by the scale vector gives the offset back in layout units; a zero
                 // component yields infinity.
-                return _vec / _scaleVector;
+                return offset / _scaleVector;
             }
             return new Vector2(_currentMouseState.X - pos.X, _currentMouseState.Y - pos.Y) / _scaleVector;
         }
@@ -205,16 +205,16 @@ namespace Utilities.Managers
 
         public Vector2 GetDragVector()
         {
-            float v1 = 0;
-            float v2 = 0;
+            float xDrag = 0;
+            float yDrag = 0;
             foreach (GestureSample g in _gestures)
             {
                 if (g.GestureType == GestureType.HorizontalDrag)
-                    v1 += g.Delta.X;
+                    xDrag += g.Delta.X;
                 if (g.GestureType == GestureType.VerticalDrag)
-                    v2 += g.Delta.Y;
+                    yDrag += g.Delta.Y;
             }
-            return new Vector2(v1, v2);
+            return new Vector2(xDrag, yDrag);
 
         }
 

@@ -67,16 +67,14 @@ namespace Utilities.Managers
                 if (_inputManager.MouseInBounds(Position, Width, Height))
                 {
 
-                    // Despite the names, col indexes the outer array (rows) and row indexes the
-                    // inner one, matching _grid[row][col] elsewhere.
-                    int col = (int)_inputManager.MouseRelativePosition(Position).Y / _pieceHeight;
-                    int row = (int)_inputManager.MouseRelativePosition(Position).X / _pieceWidth;
+                    int row = (int)_inputManager.MouseRelativePosition(Position).Y / _pieceHeight;
+                    int col = (int)_inputManager.MouseRelativePosition(Position).X / _pieceWidth;
                     // An offset outside the grid or an empty cell throws and is swallowed, so such
                     // touches are ignored.
                     try
                     {
                         // Example: pieces 64 wide and 32 high, offset (130,70) picks _grid[2][2].
-                        SimpleButton btn = _grid[col][row];
+                        SimpleButton btn = _grid[row][col];
 
                       
                         if (btn.Enabled)
