@@ -178,7 +178,7 @@ namespace LodeRunner.Helpers
             {
                 // Each part is 0..100 minus 50, so −50..50; the loop rejects a zero vector, which
                 // Normalize cannot handle.
-                dir = new Vector2(rand.Next(0, 101) - _breakTime, rand.Next(0, 101) - _breakTime);
+                dir = new Vector2(rand.Next(0, 101) - 50, rand.Next(0, 101) - 50);
             } while (dir.Length() == 0);
             dir.Normalize();
             dir *= scale;
@@ -191,7 +191,7 @@ namespace LodeRunner.Helpers
             {
                 // Each particle takes a 20×20 piece of the map texture starting at x 0..39, y
                 // 0..19.
-                Rectangle sourceRect = new Rectangle(rand.Next(40), rand.Next(_restoreTime), _restoreTime, _restoreTime);
+                Rectangle sourceRect = new Rectangle(rand.Next(40), rand.Next(20), pointRectangle.Width, pointRectangle.Height);
                 ExplosionParticles.Add(
                     new Utilities.Sprites.Particle(location, Constants.MapTexture, sourceRect,
                                      randomDirection(rand.Next(pointSpeedMin, pointSpeedMax)), Vector2.Zero,

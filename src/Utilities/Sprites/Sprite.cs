@@ -65,7 +65,7 @@ namespace Utilities.Sprites
         {
             get { return rotation; }
             // Keeps the angle within one turn; negative inputs stay negative.
-            set { rotation = value % (float)(Math.PI * 2); }
+            set { rotation = value % MathHelper.TwoPi; }
         }
 
         public Rectangle Source
