@@ -92,8 +92,7 @@ namespace FreezeRunner
                 listener.AdLoaded += () => { hasAd = true; };
                 listener.AdClosed += AdClose;
                 interstitial.AdListener = listener;
-                var adRequest = new AdRequest.Builder().Build();
-                interstitial.LoadAd(adRequest);
+                interstitial.LoadAd(new AdRequest.Builder().Build());
             }
             catch (Exception)
             {
@@ -117,8 +116,7 @@ namespace FreezeRunner
             // requested.
             hasAd = false;
             Game1.Instance.RestoreFromInterstatial();
-            var adRequest = new AdRequest.Builder().Build();
-            interstitial.LoadAd(adRequest);
+            interstitial.LoadAd(new AdRequest.Builder().Build());
         }
 
         protected override void OnStop()

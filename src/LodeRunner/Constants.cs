@@ -98,7 +98,7 @@ namespace LodeRunner
         {
             if (ShouldReinitialize)
             {
-                _colorTexture = new Texture2D(LodeRunner.Game1.Instance.GraphicsDevice, 1, 1);
+                _colorTexture = new Texture2D(Game1.Instance.GraphicsDevice, 1, 1);
                 _colorTexture.SetData<Color>(new Color[] { Color.White });
                 ShouldReinitialize = false;
             }
@@ -114,7 +114,7 @@ namespace LodeRunner
             RunnerTexture = contentManager.Load<Texture2D>("Textures\\penguin.strike");
             // The colour texture is built in code rather than loaded, so it goes through the same
             // steps as CheckReinitialize.
-            _colorTexture = new Texture2D(LodeRunner.Game1.Instance.GraphicsDevice, 1, 1);
+            _colorTexture = new Texture2D(Game1.Instance.GraphicsDevice, 1, 1);
             _colorTexture.SetData<Color>(new Color[] { Color.White });
             fontinstructions = contentManager.Load<SpriteFont>("Fonts\\InstructionsFont");
             levelsFont = contentManager.Load<SpriteFont>("Fonts\\LevelsFont");

@@ -55,7 +55,7 @@ namespace LodeRunner
             _input = InputManager.Instance;
             scaleMatrix = Matrix.CreateScale(1, 1, 1);
             _scaleVector = new Vector2(1, 1);
-            Utilities.Managers.InputManager.Instance.ScaleVector = _scaleVector;
+            InputManager.Instance.ScaleVector = _scaleVector;
             // Fixed step of 30 updates per second.
             TargetElapsedTime = TimeSpan.FromSeconds(1d / 30d);
 
@@ -100,7 +100,7 @@ namespace LodeRunner
 
         protected override void Update(GameTime gameTime)
         {
-            if (GamePad.GetState(PlayerIndex.One).Buttons.Back == Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+            if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
             {
                 BackButtonPressed = true;
             }

@@ -386,11 +386,11 @@ namespace LodeRunner.Helpers
             CalculateAnimation();
             if (_lastFacingLeft == true)
             {
-                _playerSprite.Effects = Microsoft.Xna.Framework.Graphics.SpriteEffects.None;
+                _playerSprite.Effects = SpriteEffects.None;
             }
             else
             {
-                _playerSprite.Effects = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
+                _playerSprite.Effects = SpriteEffects.FlipHorizontally;
             }
             _playerSprite.Draw(spriteBatch);
             // The state is recorded after drawing, so CalculateAnimation compares against the

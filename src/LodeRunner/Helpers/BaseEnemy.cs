@@ -76,7 +76,7 @@ namespace LodeRunner.Helpers
             {
                 // The bomb triggers only once the tile's centre, 30 pixels below the top, is
                 // inside the enemy's trimmed box. The bomb is used up.
-                if (this.GetBoundingBox().Contains(new Point(((int)(nextpos.ColNum * Constants.DrawPositions.TileWidth) + (int)(Constants.DrawPositions.TileWidth >> 1)), (int)Position.Y + 30)))
+                if (this.GetBoundingBox().Contains(new Point(nextpos.ColNum * Constants.DrawPositions.TileWidth + (Constants.DrawPositions.TileWidth >> 1), (int)Position.Y + 30)))
                 {
                     nextpos.HasBomb = false;
                     this._frozen = true;

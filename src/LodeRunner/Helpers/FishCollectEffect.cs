@@ -41,12 +41,12 @@ namespace LodeRunner.Helpers
 
             // Scale grows linearly from 1 to _scale. With scale 2, duration 500 and a 16 ms frame,
             // each step adds 1*16/500 = 0.032.
-            var currentScaleStep = (_scale - 1) * ((float)gm.ElapsedGameTime.Milliseconds / (float)_duration);
+            var currentScaleStep = (_scale - 1) * ((float)gm.ElapsedGameTime.Milliseconds / _duration);
             _currentScale += currentScaleStep;
 
             // Alpha reaches 0 when _currentTime reaches _duration, in the same frame steps as the
             // scale.
-            _currentTransparency -= (float)gm.ElapsedGameTime.Milliseconds / (float)_duration;
+            _currentTransparency -= (float)gm.ElapsedGameTime.Milliseconds / _duration;
 
             if (_currentTime > _duration)
                 Finished = true;

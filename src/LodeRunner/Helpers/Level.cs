@@ -18,8 +18,8 @@ namespace LodeRunner.Helpers
 
             PlayerManager.Instance.Reset();
             PlayerManager.Instance.StartPosition = 
-                new Vector2((float)(MapManager.Instance.StartTile.X),
-                (float)(MapManager.Instance.StartTile.Y));
+                new Vector2(MapManager.Instance.StartTile.X,
+                MapManager.Instance.StartTile.Y);
 
             GameManager.Instance.StartLevel();
         }

@@ -165,7 +165,7 @@ namespace LodeRunner.Helpers
             // 3.
             int effectFrame = 11;
             if (_state == EffectStates.breaking)
-                effectFrame = (int)_effectCounter / _breakTime;
+                effectFrame = _effectCounter / _breakTime;
             batch.Draw(Constants.Explotion,
                             new Rectangle((int)_position.X + (int)Constants.DrawPositions.xOffset, (int)_position.Y + (int)Constants.DrawPositions.yOffset, 2 * Constants.DrawPositions.TileHeight, 2 * Constants.DrawPositions.TileHeight),
                             new Rectangle(effectFrame * 2 * Constants.DrawPositions.TileWidth, 0, Constants.DrawPositions.TileWidth * 2, Constants.DrawPositions.TileHeight * 2), Color.White);

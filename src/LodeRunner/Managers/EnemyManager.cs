@@ -41,13 +41,11 @@ namespace LodeRunner.Managers
         {
             if (oldStyle)
             {
-                var enemy = new OldStyleEnemy(v);
-                _enemies.Add(enemy);
+                _enemies.Add(new OldStyleEnemy(v));
             }
             else
             {
-                var enemy = new NewStyleEnemy(v);
-                _enemies.Add(enemy);
+                _enemies.Add(new NewStyleEnemy(v));
             }
         }
 

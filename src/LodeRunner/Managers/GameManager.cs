@@ -43,8 +43,7 @@ namespace LodeRunner.Managers
             Random r = new Random();
             var angle = MathHelper.TwoPi * (float)r.NextDouble();
             Vector2 flyDirection = new Vector2((float)Math.Cos(angle), -(float)Math.Sin(angle));
-            var effect = new FishCollectEffect(t, 30, 5f, flyDirection, 1000);
-            _effects.Add(effect);
+            _effects.Add(new FishCollectEffect(t, 30, 5f, flyDirection, 1000));
         }
 
         internal void EndLevel()
@@ -61,8 +60,7 @@ namespace LodeRunner.Managers
 
         internal void BreakTile(TileClass next)
         {
-            TileBreakEffect b = new TileBreakEffect(next);
-            _effects.Add(b);
+            _effects.Add(new TileBreakEffect(next));
         }
         public void Update(GameTime time)
         {
@@ -189,8 +187,7 @@ namespace LodeRunner.Managers
                 if (_bombs > 0)
                 {
                     _bombs--;
-                    TileBombEffect b = new TileBombEffect(next);
-                    _effects.Add(b);
+                    _effects.Add(new TileBombEffect(next));
                     SoundManager.Instance.BombTile();
                 }
             }

@@ -227,9 +227,7 @@ namespace LodeRunner.Managers
 
         internal List<TileClass> GetHeroTiles(BaseCharacter enemy)
         {
-            int ex = (int)enemy.Position.X;
-            int ey = (int)enemy.Position.Y;
-            return GetTilesXY(enemy, ex, ey);
+            return GetTilesXY(enemy, (int)enemy.Position.X, (int)enemy.Position.Y);
         }
 
         public virtual void DrawFull(SpriteBatch spriteBatch)
@@ -245,8 +243,6 @@ namespace LodeRunner.Managers
                 {
                     var positionX = j * tileWidth + 10;
                     var positionY = i * tileHeight;
-                    var width = tileWidth;
-                    var height = tileHeight;
                     var baseTile = _map[i, j];
                     
                     for (int k = 0; k < 5; k++)
@@ -254,7 +250,7 @@ namespace LodeRunner.Managers
                         if (baseTile.Layers[k].Texture!=null)
                         {
                             var sourceRect = new Rectangle(baseTile.Layers[k].SourceRect.Left, baseTile.Layers[k].SourceRect.Top , _tileWidth, _tileHeight);
-                            spriteBatch.Draw(baseTile.Layers[k].Texture, new Rectangle(positionX, positionY, width, height), sourceRect, Color.White);
+                            spriteBatch.Draw(baseTile.Layers[k].Texture, new Rectangle(positionX, positionY, tileWidth, tileHeight), sourceRect, Color.White);
                         }
                     }
                 }

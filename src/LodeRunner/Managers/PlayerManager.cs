@@ -226,7 +226,7 @@ namespace LodeRunner.Managers
                     // Vertical input wins only when it is stronger than horizontal input.
                     // Otherwise, and also when no ladder or bar allows the vertical move, the
                     // input moves the player sideways.
-                    if (System.Math.Abs(fromCenter.X) < System.Math.Abs(fromCenter.Y))
+                    if (Math.Abs(fromCenter.X) < Math.Abs(fromCenter.Y))
                     {
                         var tileUp = MapManager.Instance.GetTileXY((int)Position.X + Width / 2, (int)Position.Y);
                         if (fromCenter.Y < 0)
@@ -347,8 +347,7 @@ namespace LodeRunner.Managers
                 {
                     GameManager.Instance.BreakTile(leftTile);
                     // Snaps the player to its column, so it lines up with the hole it dug.
-                    var newPosition = new Vector2(currentTile.ColNum * Constants.DrawPositions.TileWidth, Position.Y);
-                    Position = newPosition;
+                    Position = new Vector2(currentTile.ColNum * Constants.DrawPositions.TileWidth, Position.Y);
                     _lastFacingLeft = true;
                     SoundManager.Instance.Dig();
                 }
@@ -370,8 +369,7 @@ namespace LodeRunner.Managers
                 if (!currentTile.Walkable || currentTile.TileType == TileTypes.stairs)
                 {
                     GameManager.Instance.BreakTile(rightTile);
-                    var newPosition = new Vector2(currentTile.ColNum * Constants.DrawPositions.TileWidth, Position.Y);
-                    Position = newPosition;
+                    Position = new Vector2(currentTile.ColNum * Constants.DrawPositions.TileWidth, Position.Y);
                     _lastFacingLeft = false;
                     SoundManager.Instance.Dig();
                 }

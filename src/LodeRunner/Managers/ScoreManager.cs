@@ -101,7 +101,7 @@ namespace LodeRunner.Managers
                 }
                 // Scale drops by 10 per _fallTime ms, so a figure shrinks from 10 to 1 in about
                 // 720 ms; a 16 ms frame removes 0.2.
-                float toSubtract = ((float)(10 * gm.ElapsedGameTime.Milliseconds) / (float)_fallTime);
+                float toSubtract = ((float)(10 * gm.ElapsedGameTime.Milliseconds) / _fallTime);
                 _tempScale -= toSubtract;
             }
 		}

@@ -64,7 +64,7 @@ namespace LodeRunner.Screens {
 
             // Step per frame is (end - start) * frame ms / ChangeTime. For example, 1 to 0 over
             // 200 ms with a 16 ms frame gives -1 * 16 / 200 = -0.08.
-            float trans = (_endTransperancy - _startTransperancy) * ((float)gameTime.ElapsedGameTime.Milliseconds / (float)_changeTime);
+            float trans = (_endTransperancy - _startTransperancy) * ((float)gameTime.ElapsedGameTime.Milliseconds / _changeTime);
 
             _currentTransperancy += trans;
 

@@ -116,7 +116,7 @@ namespace LodeRunner.Screens
             }
             else if (_currentState == GameScreenEnum.instructions)
             {
-                LodeRunner.Managers.InstructionsManager.Instance.Update(gameTime);
+                InstructionsManager.Instance.Update(gameTime);
             }
             base.Update(gameTime);
         }
@@ -159,7 +159,7 @@ namespace LodeRunner.Screens
             }
             else if (_currentState == GameScreenEnum.instructions)
             {
-                LodeRunner.Managers.InstructionsManager.Instance.Draw(spriteBatch);
+                InstructionsManager.Instance.Draw(spriteBatch);
             }
             else if (_currentState == GameScreenEnum.paused)
             {

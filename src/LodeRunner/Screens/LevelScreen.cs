@@ -74,7 +74,7 @@ namespace LodeRunner.Screens {
 
             if(InputManager.Instance.IsMouseLeftButtonClicked
                         && InputManager.Instance.MouseInBounds(new Vector2(94, 116), 1100, 600)) {
-                Vector2 relativeMousePosition = InputManager.Instance.MouseRelativePosition(new Vector2( 94, (int)( 116 + _slideOffset)));
+                Vector2 relativeMousePosition = InputManager.Instance.MouseRelativePosition(new Vector2( 94, 116 + _slideOffset));
                 int yClicked = (int)(relativeMousePosition.Y) / 180;
                 int xClicked = (int)(relativeMousePosition.X) / 160;
 

@@ -76,7 +76,7 @@ namespace Utilities.Effects {
             // Per-frame change is (end - initial) * frame ms / duration. For example, 1 to 2 over
             // 500 ms with a 20 ms frame adds 0.04.
             float scaleElapsed = (_endScale - _initialScale) *
-                ((float)time.ElapsedGameTime.Milliseconds / (float)_timeForChange);
+                ((float)time.ElapsedGameTime.Milliseconds / _timeForChange);
 
             Sprite.Scale += scaleElapsed;
 
@@ -146,7 +146,7 @@ namespace Utilities.Effects {
             // Example: 0 to -200 over 400 ms with a 20 ms frame gives -10, so Source.X grows by 10
             // until it reaches 200. The cast truncates toward zero, so steps under 1 px do not
             // move the sprite.
-            float positionElapsed = (_endPosition - _initialPosition) * ((float)time.ElapsedGameTime.Milliseconds / (float)_timeForChange);
+            float positionElapsed = (_endPosition - _initialPosition) * ((float)time.ElapsedGameTime.Milliseconds / _timeForChange);
 
             Sprite.Source = new Rectangle(Sprite.Source.X - (int)positionElapsed, Sprite.Source.Y, Sprite.Source.Width, Sprite.Source.Height);
 

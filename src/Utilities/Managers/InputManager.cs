@@ -77,7 +77,6 @@ namespace Utilities.Managers
                 _isPressed = false;
             }
 
-            int id = 0;
             foreach (var t in TouchPanel.GetState())
             {
                 // Pressed and moved touches become Hold samples and released touches become Tap
@@ -86,7 +85,6 @@ namespace Utilities.Managers
                     _gestures.Add(new GestureSample(GestureType.Hold, TimeSpan.Zero, t.Position, t.Position, Vector2.Zero, Vector2.Zero));
                 if (t.State == TouchLocationState.Released)
                     _gestures.Add(new GestureSample(GestureType.Tap, TimeSpan.Zero, t.Position, t.Position, Vector2.Zero, Vector2.Zero));
-                id++;
             }
 
         }
@@ -153,9 +151,7 @@ namespace Utilities.Managers
 
         public bool MouseInBounds(Vector2 pos, int width, int height)
         {
-            Rectangle r = new Rectangle((int)pos.X, (int)pos.Y, width, height);
-
-            return MouseInBounds(r);
+            return MouseInBounds(new Rectangle((int)pos.X, (int)pos.Y, width, height));
 
         }
 
@@ -185,7 +181,7 @@ namespace Utilities.Managers
             {
                 GestureSample gesture = _gestures.Last();
                 // Positions are truncated to whole pixels before subtracting.
-                Vector2 offset = new Vector2(((int)gesture.Position.X - pos.X), (int)_gestures.Last().Position.Y - pos.Y);
+                Vector2 offset = new Vector2(((int)gesture.Position.X - pos.X), (int)gesture.Position.Y - pos.Y);
 
                 // Dividing by the scale vector gives the offset back in layout units; a zero
                 // component yields infinity.

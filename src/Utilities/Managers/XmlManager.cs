@@ -74,8 +74,7 @@ namespace Utilities.Managers
                 using (IsolatedStorageFileStream stream = new IsolatedStorageFileStream(path, FileMode.Open, isoStore))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(LevelManager));
-                    var manager = serializer.Deserialize(stream);
-                    return (LevelManager)manager;
+                    return (LevelManager)serializer.Deserialize(stream);
                 }
             }
             catch
