@@ -17,8 +17,8 @@ namespace LodeRunner.Managers
         }
 
         /// <summary>
-        /// Assigning Position to itself runs the setter again, presumably to refresh anything that
-        /// depends on it.
+        /// Assigning Position to itself runs the setter again, which refreshes each enemy's tile and
+        /// its sprite's place on the scrolled map.
         /// </summary>
         public void UpdatePositions()
         {
